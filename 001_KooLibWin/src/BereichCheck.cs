@@ -1,0 +1,44 @@
+using System;
+using System.Text;
+using System.Diagnostics.CodeAnalysis;
+
+namespace KooLibWin
+{
+    /// <summary>
+    /// Appends a warning for each area the point lies outside of. The point itself is left
+    /// unchanged, apart from a possible 2π shift of laenge.
+    /// </summary>
+    internal class BereichCheck
+    {
+        float[][] ber = new float[2][];
+        string string1 = "Bereichcheck\r\nPunkt außerhalb";
+        internal BereichCheck(datum dat, position pos)
+        {
+            ber[0] = dat.bereich;
+            ber[1] = pos.bereich;
+        }
+        internal void Rech(ref double laenge, ref double breite, ref double dummy1, ref StringBuilder Fehler, ref StringBuilder zone, ref Steuerung steuer)
+        {
+            for (int i = 0; i < 2; i++)
+            {
+            // The same wrap handling as in Bereich. It modifies the shared bereich arrays on every
+            // call.
+            if (ber[i][1] < ber[i][3])
+            {
+                ber[i][1] += (float)(Math.PI * 2);
+                if (laenge < 0)
+                    laenge = laenge + (Math.PI * 2);
+            }
+            if (ber[i][0] < ber[i][2])
+            {
+                if (breite < 0)
+                    ber[i][2] = -(float)(Math.PI / 2);
+                else
+                    ber[i][0] = +(float)(Math.PI / 2);
+            }
+            if (ber[i][3] > laenge || ber[i][1] < laenge || ber[i][2] > breite || ber[i][0] < breite)
+                Fehler.Append(string1 + (i == 0 ? " System\r\n" : " Datum\r\n"));
+            }
+        }
+    }
+}
