@@ -7,6 +7,15 @@ using System.Globalization;
 namespace KooLibWin
 {
     /// <summary>
+    /// Index in Global.FehlerStr
+    /// </summary>
+    internal enum Fehlert
+    {
+        ParseFehler = 0,
+        Umrechen = 2
+    }
+
+    /// <summary>
     /// sämtliche Konstanten, Dezimaltrennzeichen⁺, Fehlermeldungen
     /// <br />ausgelagerte Funktionen
     /// </summary>

@@ -102,7 +102,7 @@ namespace KooLibWin
                         pos[1] = Global.Parse(input[Bpos]);
                         break;
                     case 1:
-                        if(einheit == GeodEinheit.DDDDD)
+                        if(einheit == GeodEinheit.Georef)
                         {
                             // Grid-square locators require the Zone flag, and an exception here
                             // sends control to the shared error path.
@@ -161,8 +161,8 @@ namespace KooLibWin
                             pos[0] -= 180;
                             pos[1] -= 90;
                             
-                            pos[0] *= Global.Deg;
-                            pos[1] *= Global.Deg;
+                            pos[0] *= Global.gradrad;
+                            pos[1] *= Global.gradrad;
                         }
                         else
                         {
@@ -549,6 +549,112 @@ namespace KooLibWin
                     break;
             }
         }
+
+        /// <summary>
+        /// Inverse of PosParse.Parse: [0] zone (or the whole coordinate for no_Pos), [Lpos] and
+        /// [Bpos] the two values, [3] the height. zone is the text the chain left.
+        /// </summary>
+        internal string[] ToString(double[] wert, StringBuilder zone, Steuerung steuer, int nachkomma)
+        {
+            string[] str = { "", "", "", "" };
+            if (double.IsNaN(wert[0]) || double.IsNaN(wert[1]))
+            {
+                // A failed step gives NaN in every value, as Global.ToString does.
+                str[Lpos] = str[Bpos] = str[3] = double.NaN.ToString();
+                if (no_Pos) { str[0] = str[Lpos]; }
+                return str;
+            }
+            str[3] = Global.ToString(wert[2], nachkomma, 1, true);
+            switch (projektion)
+            {
+                case 0:
+                    str[Lpos] = Global.ToString(wert[0], nachkomma, 1, true);
+                    str[Bpos] = Global.ToString(wert[1], nachkomma, 1, true);
+                    break;
+                case 1:
+                    double laenge = wert[0] - nullmer;
+                    Global.LaengeCheck(ref laenge);
+                    if(einheit == GeodEinheit.Georef)
+                    {
+                        // Minutes with nachkomma + 3 decimals, written as digits without point.
+                        // Counting in whole units lets a rounded 60' carry into the degree.
+                        int dez = nachkomma + 3;
+                        double teil = 60 * Math.Pow(10, dez);
+                        long l = (long)Math.Round((laenge / Global.gradrad + 180) * teil) % (long)(360 * teil);
+                        long b = (long)Math.Round((wert[1] / Global.gradrad + 90) * teil);
+                        string serie = "" + Global.alphabet[(int)(l / teil / 15)] + Global.alphabet[(int)(b / teil / 15)]
+                            + Global.alphabet[(int)(l / teil % 15)] + Global.alphabet[(int)(b / teil % 15)];
+                        string c = (l % (long)teil).ToString().PadLeft(dez + 2, '0');
+                        string cx = (b % (long)teil).ToString().PadLeft(dez + 2, '0');
+                        if(no_Pos) { str[0] = serie + c + cx; }
+                        else { str[0] = serie; str[1] = c; str[2] = cx; }
+                    }
+                    else
+                    {
+                        // The sign is the Notat letter in front: north, east, south, west.
+                        str[Lpos] = Notat[laenge < 0 ? 3 : 1] + Global.WinkelToString(laenge, nachkomma, 0, einheit, false, false, true);
+                        str[Bpos] = Notat[wert[1] < 0 ? 2 : 0] + Global.WinkelToString(wert[1], nachkomma, 0, einheit, false, false, true);
+                    }
+                    break;
+                case 2:
+                    if(MGRS && Universal)
+                    {
+                        // Whole metres within the 100 km square, truncated as MGRS writes them.
+                        long ost = (long)Math.Floor(wert[0]), nord = (long)Math.Floor(wert[1]);
+                        int spalte, zeile;
+                        if(ps)
+                        {
+                            // Zone letter A and Y start the columns at J and 800 km, B and Z at A
+                            // and 2000 km; the rows start at 800 km in the south, 1300 km in the
+                            // north. The index skips D, E, M, N, V and W as the parser does.
+                            char zl = zone[0];
+                            bool west = zl == 'A' || zl == 'Y';
+                            spalte = (int)(ost / 100000) - (west ? 0 : 20);
+                            if(west)
+                            {
+                                if(spalte > Global.alphabet.IndexOf("L")) { spalte += 2; }
+                                if(spalte > Global.alphabet.IndexOf("U")) { spalte += 2; }
+                            }
+                            else
+                            {
+                                if(spalte > Global.alphabet.IndexOf("C")) { spalte += 2; }
+                                if(spalte > Global.alphabet.IndexOf("L")) { spalte += 2; }
+                            }
+                            zeile = (int)(nord / 100000) - (zl == 'A' || zl == 'B' ? 8 : 13);
+                            str[0] = zl.ToString();
+                        }
+                        else
+                        {
+                            // The column letters repeat every three zones, the row letters every
+                            // 2000 km, shifted by five letters in even zones.
+                            int zon = int.Parse(zone.ToString(0, zone.Length - 1));
+                            spalte = (int)(ost / 100000) - 1 + 8 * ((zon - 1) % 3);
+                            zeile = (int)(nord / 100000 % 20);
+                            if((zon % 2) == 0) { zeile = (zeile + 5) % 20; }
+                            str[0] = zone.ToString();
+                        }
+                        str[0] += Global.alphabet[spalte].ToString() + Global.alphabet[zeile];
+                        string c = (ost % 100000).ToString("00000"), cx = (nord % 100000).ToString("00000");
+                        if(no_Pos) { str[0] += c + cx; }
+                        else { str[1] = c; str[2] = cx; }
+                    }
+                    else if(polar > 0)
+                    {
+                        string[] pol = Global.PolarToString(wert[0], wert[1], wert[2], nachkomma, polar, einheit);
+                        str[Lpos] = pol[1];
+                        str[Bpos] = pol[2];
+                        str[3] = pol[3];
+                    }
+                    else
+                    {
+                        if(zone_) { str[0] = zone.ToString(); }
+                        str[Lpos] = Global.ToString(wert[0], nachkomma, 1, true);
+                        str[Bpos] = Global.ToString(wert[1], nachkomma, 1, true);
+                    }
+                    break;
+            }
+            return str;
+        }
     }
 
     /// <summary>
@@ -643,7 +749,7 @@ namespace KooLibWin
                             computezone = (int)(laenge / 1e6);
                             laenge = laenge - (computezone * 1e6);
                         }
-                        lamdaO = ((computezone * Zon_q) + Zon_p) * Global.Deg;
+                        lamdaO = ((computezone * Zon_q) + Zon_p) * Global.gradrad;
                         Global.LaengeCheck(ref lamdaO);
                     }
                     if((steuer & Steuerung.QuellS) == Steuerung.QuellS)
@@ -698,7 +804,7 @@ namespace KooLibWin
                     double lon0mer;
                     if(double.IsNaN(lamdaO))
                     {
-                        lon0mer = laenge / Global.Deg;
+                        lon0mer = laenge / Global.gradrad;
                         // The central meridian is the nearest zone centre. With Breit 6 and Lon_1
                         // 3, a longitude of 8 gives floor(0.833)*6+3 = 3.
                         lamdaO = Math.Floor((lon0mer + (Breit / 2) - Lon_1) / Breit) * Breit + Lon_1;
@@ -710,7 +816,7 @@ namespace KooLibWin
                         computezone = Global.Round((lamdaO - Zon_p) / Zon_q);
                         // Zone numbers below 1 wrap around by the number of zones in 360 degrees.
                         if(computezone < 1) { computezone += (int)(360 / Breit); }
-                        lamdaO *= Global.Deg;
+                        lamdaO *= Global.gradrad;
                         Global.LaengeCheck(ref lamdaO);
                         if((steuer & Steuerung.ZielZ) == Steuerung.ZielZ)
                         {
@@ -719,7 +825,7 @@ namespace KooLibWin
                             {
                                 // The band letter comes from 8-degree steps starting at 80 degrees
                                 // south.
-                                zone.Append(Global.alphabetk.Substring((int)(Math.Abs((breite / Global.Deg) + 80) / 8), 1));
+                                zone.Append(Global.alphabetk.Substring((int)(Math.Abs((breite / Global.gradrad) + 80) / 8), 1));
                             }
                         }
                         else
@@ -770,7 +876,7 @@ namespace KooLibWin
                 // warning, but the result is still kept.
                 if(Math.Abs(deltalo) > 0.15707963267948966)
                 {
-                    Fehler.Append(PosTyp.Transverse_Merca.ToString() + "\r\n").AppendFormat(Global.nFEn, "(Lon - Lon_o) = {0} > +- 9°", deltalo / Global.Deg);
+                    Fehler.Append(PosTyp.Transverse_Merca.ToString() + "\r\n").AppendFormat(Global.nFEn, "(Lon - Lon_o) = {0} > +- 9°", deltalo / Global.gradrad);
                 }
             }
             catch

@@ -42,9 +42,9 @@ namespace KooLibWin
       // With the LNY_BEX flag the input arrives with latitude first. Punkt swaps the first two
       // values before the chain runs.
       switchkoo = (qpos.Typ & PosTyp.LNY_BEX) == PosTyp.LNY_BEX;
-      switch (qpos.Typ & PosTyp.GeoTrans)
+      switch (qpos.Typ & (PosTyp.Geodaet | PosTyp.Projiziert | PosTyp.Trans))
       {
-        case PosTyp.Geo:
+        case PosTyp.KartGeoz:
           {
             // The source ellipsoid is taken from the source datum. Every inverse step below must
             // use it rather than the target ellipsoid.
@@ -83,7 +83,7 @@ namespace KooLibWin
           break;
         case PosTyp.InvTransWinkel_Inception:
           break;
-        case PosTyp.TProj:
+        case PosTyp.Projiziert:
           {
             if ((qpos.Typ & PosTyp.Transverse_Merca) == PosTyp.Transverse_Merca)
               delRech = new RechDel(new TMerc(ell, qpos.Parameter, true).Rech);
@@ -163,9 +163,9 @@ namespace KooLibWin
       }
       if (!skip)
         delRech += new RechDel(new BereichCheck(zDat, zpos).Rech);
-      switch (zpos.Typ & PosTyp.GeoTrans)
+      switch (zpos.Typ & (PosTyp.Geodaet | PosTyp.Projiziert | PosTyp.Trans))
       {
-        case PosTyp.Geo:
+        case PosTyp.KartGeoz:
           {
             if (!skip) delRech += new RechDel(new geoZent(zEll, false).Rech);
             break;
@@ -201,7 +201,7 @@ namespace KooLibWin
           break;
         case PosTyp.InvTransWinkel_Inception:
           break;
-        case PosTyp.TProj:
+        case PosTyp.Projiziert:
           {
             if ((zpos.Typ & PosTyp.Transverse_Merca) == PosTyp.Transverse_Merca)
             {

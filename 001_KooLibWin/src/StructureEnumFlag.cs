@@ -37,7 +37,10 @@ namespace KooLibWin
         KartGeoz = 0x0,
         Geodaet = 0x1,
         Projiziert = 0x2,
+        InvTrans = 0x3,
         Trans = 0x4,
+        InvTransWinkel = 0x5,
+        InvTransWinkel_Inception = 0x6,
         Zone = 0x8,
         no_Pos = 0x10,
         LNY_BEX = 0x20,
@@ -56,7 +59,10 @@ namespace KooLibWin
         Südhalbkugel = 0x40000,
         Universal = 0x80000,
         MGRS = 0x100000,
-        LokalKart = 0x200000
+        LokalKart = 0x200000,
+        dathei = 0x400000,
+        proj = 0x800000,
+        mobile = 0x1000000
     }
 
     public struct ellipsoid

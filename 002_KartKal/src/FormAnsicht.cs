@@ -1,4 +1,3 @@
-using KooLib.LatLon;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;

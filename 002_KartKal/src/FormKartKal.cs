@@ -591,7 +591,7 @@ namespace KartKal
 			Pen p = new Pen(Color.Red, 4f);
 			if (transkart.count > 0)
 			{
-				double[][] xy = transkart.xy;
+				double[][] xy = transkart.xy.ToArray();
 				foreach (double[] pl in xy)
 				{
 					// Control points are marked by 20-pixel circles centred on their image
@@ -609,7 +609,7 @@ namespace KartKal
 			g.DrawRectangle(p, recPic3Pic1);
 			if (transkart.count > 0)
 			{
-				double[][] xy = transkart.xy;
+				double[][] xy = transkart.xy.ToArray();
 				foreach (double[] pl2 in xy)
 				{
 					g.FillEllipse(new SolidBrush(Color.Red), (int)(pl2[0] * fakPic3) - 4, (int)(pl2[1] * fakPic3) - 4, 8, 8);
@@ -641,7 +641,7 @@ namespace KartKal
 			if (transkart.count > 0)
 			{
 				p1.Color = Color.Red;
-				double[][] xy = transkart.xy;
+				double[][] xy = transkart.xy.ToArray();
 				foreach (double[] pl in xy)
 				{
 					g.DrawEllipse(p1, (int)((pl[0] - (double)pic2srcrec.X) * 10.0 - 5.0), (int)((pl[1] - (double)pic2srcrec.Y) * 10.0 - 5.0), 10, 10);
@@ -666,7 +666,7 @@ namespace KartKal
 					pic1srcrec.X + e.X,
 					pic1srcrec.Y + e.Y
 				}, anzpos);
-				if (anzpos.Typ == KooLibWin.PosTyp.Carthesisch)
+				if (anzpos.Typ == KooLibWin.PosTyp.KartGeoz)
 				{
 					labelNaturKoo.Text = pt[0] + " " + pt[1] + " " + pt[2] + " " + pt[3];
 				}
@@ -745,7 +745,7 @@ namespace KartKal
 					(double)pic2srcrec.X + (double)e.X / 10.0,
 					(double)pic2srcrec.Y + (double)e.Y / 10.0
 				}, anzpos);
-				if (anzpos.Typ == KooLibWin.PosTyp.Carthesisch)
+				if (anzpos.Typ == KooLibWin.PosTyp.KartGeoz)
 				{
 					labelNaturKoo.Text = pt[0] + " " + pt[1] + " " + pt[2] + " " + pt[3];
 				}
@@ -842,7 +842,7 @@ namespace KartKal
 			}
 			// Only Cartesian systems use the fourth value. Otherwise it is fixed to "0" so saved
 			// points always carry four fields.
-			if (anzpos.Typ == KooLibWin.PosTyp.Carthesisch)
+			if (anzpos.Typ == KooLibWin.PosTyp.KartGeoz)
 			{
 				labelKoo4.Text = anzpos.Bezeichnungen[3];
 				textBoxKoo4.Visible = true;

@@ -71,15 +71,15 @@ namespace KartKal
             foreach (string s in sarr)
             {
                 position pos = Position.Get(s);
-                // Only plain systems are listed: any area, datum, projection, local, mobile or
-                // untyped entry is skipped.
-                if ((pos.Typ & PosTyp.area)!=PosTyp.area &&
-                    (pos.Typ & PosTyp.datglo)!=PosTyp.datglo &&
+                // Only systems that Trans.Kart can hold as plain easting/northing are listed:
+                // zone-field, geographic, local and geocentric entries are skipped.
+                if ((pos.Typ & PosTyp.Zone)!=PosTyp.Zone &&
+                    (pos.Typ & PosTyp.Geodaet)!=PosTyp.Geodaet &&
                     (pos.Typ & PosTyp.dathei)!=PosTyp.dathei &&
                     (pos.Typ & PosTyp.proj)!=PosTyp.proj &&
-                    (pos.Typ & PosTyp.locel) != PosTyp.locel &&
+                    (pos.Typ & PosTyp.LokalKart) != PosTyp.LokalKart &&
                     (pos.Typ & PosTyp.mobile) != PosTyp.mobile &&
-                    pos.Typ!=PosTyp.none
+                    pos.Typ!=PosTyp.KartGeoz
                     )
                 {
                     position npos = Position.Get(s);
