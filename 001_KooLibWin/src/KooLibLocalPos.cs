@@ -215,11 +215,12 @@ namespace KooLibWin
                                 // series must be exactly three letters (zone, column, row).
                                 if(("ABYZ".IndexOf(serie[0]) == -1) || serie.Length != 3) { throw new Exception(); } 
                                 pos[0] = double.Parse(c.ToString().Substring(0, c.Length / 2));
-                                // Short references are scaled up to whole metres within the 100 km
-                                // square. For example, "12" becomes 12000.
-                                while(pos[0] < 10000) { pos[0] *= 10; }
+                                // Short references are scaled up by their missing digits to whole
+                                // metres within the 100 km square. For example, "12" becomes 12000,
+                                // while "00012" stays 12.
+                                pos[0] *= Math.Pow(10, 5 - c.Length / 2);
                                 pos[1] = double.Parse(c.ToString().Substring(c.Length / 2));
-                                while(pos[1] < 10000) { pos[1] *= 10; }
+                                pos[1] *= Math.Pow(10, 5 - c.Length / 2);
                                 int Ein_A, Ein_Z, Ein_P;
                                 double Ver_Ost, Ver_Nord;
                                 Ein_A = Global.alphabet.IndexOf("J");
@@ -332,9 +333,9 @@ namespace KooLibWin
                                 if(c.Length > 10) { throw new Exception(); }
                                 if((c.Length % 2) == 1) { throw new Exception(); }
                                 pos[0] = double.Parse(c.ToString().Substring(0, c.Length / 2));
-                                while(pos[0] < 10000) { pos[0] *= 10; }
+                                pos[0] *= Math.Pow(10, 5 - c.Length / 2);
                                 pos[1] = double.Parse(c.ToString().Substring(c.Length / 2));
-                                while(pos[1] < 10000) { pos[1] *= 10; }
+                                pos[1] *= Math.Pow(10, 5 - c.Length / 2);
                                 // Zone numbers are accepted only from 1 to 60.
                                 if((zon > 60) || (zon < 1)) { throw new Exception(); }
                                 if((Global.alphabetk.IndexOf(serie[0]) == -1) || serie.Length != 3) { throw new Exception(); }
