@@ -25,12 +25,13 @@ namespace KooLibWin
                 // can widen it further.
                 float[] bereich = pos.bereich;
                 // East smaller than west means the area crosses ±π. East is shifted by 2π, and a
-                // negative longitude is shifted too. laenge stays shifted for the remaining names.
+                // negative longitude is shifted too, in a copy for this name only.
+                double l = laenge;
                 if (bereich[1] < bereich[3])
                 {
                     bereich[1] += (float)(Math.PI * 2);
-                    if (laenge < 0)
-                        laenge = laenge + (Math.PI * 2);
+                    if (l < 0)
+                        l = l + (Math.PI * 2);
                 }
                 // North smaller than south means the area covers a pole. The limit on the point's
                 // side is opened to ±π/2.
@@ -41,7 +42,7 @@ namespace KooLibWin
                     else
                         bereich[0] = +(float)(Math.PI / 2);
                 }
-                if (bereich[3] <= laenge && bereich[1] >= laenge && bereich[2] <= breite && bereich[0] >= breite)
+                if (bereich[3] <= l && bereich[1] >= l && bereich[2] <= breite && bereich[0] >= breite)
                     native.Add(namen[i]);
             }
             return native.ToArray();
@@ -59,11 +60,12 @@ namespace KooLibWin
                 datum dat = Datum.Get(namen[i]);
 
                 float[] bereich = dat.bereich;
+                double l = laenge;
                 if (bereich[1] < bereich[3])
                 {
                     bereich[1] += (float)(Math.PI * 2);
-                    if (laenge < 0)
-                        laenge = laenge + (Math.PI * 2);
+                    if (l < 0)
+                        l = l + (Math.PI * 2);
                 }
                 if (bereich[0] < bereich[2])
                 {
@@ -72,7 +74,7 @@ namespace KooLibWin
                     else
                         bereich[0] = +(float)(Math.PI / 2);
                 }
-                if (bereich[3] <= laenge && bereich[1] >= laenge && bereich[2] <= breite && bereich[0] >= breite)
+                if (bereich[3] <= l && bereich[1] >= l && bereich[2] <= breite && bereich[0] >= breite)
                     gelistet.Add(namen[i]);
             }
             return gelistet.ToArray();

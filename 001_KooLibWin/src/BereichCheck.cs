@@ -14,8 +14,8 @@ namespace KooLibWin
         string string1 = "Bereichcheck\r\nPunkt außerhalb";
         internal BereichCheck(datum dat, position pos)
         {
-            ber[0] = dat.bereich;
-            ber[1] = pos.bereich;
+            ber[0] = pos.bereich;
+            ber[1] = dat.bereich;
         }
         internal void Rech(ref double laenge, ref double breite, ref double dummy1, ref StringBuilder Fehler, ref StringBuilder zone, ref Steuerung steuer)
         {

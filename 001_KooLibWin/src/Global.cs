@@ -344,7 +344,7 @@ namespace KooLibWin
         public static double WinkelParse(string input, GeodEinheit einheit)
         {
             decimal wink;
-            int emz;
+            int emz, pkt;
             StringBuilder cm;
             string[] einh;
             List<string> strCol;
@@ -352,7 +352,7 @@ namespace KooLibWin
             {
                 if ((einheit & GeodEinheit.Kompass) == GeodEinheit.Kompass)
                 {
-                    return Array.IndexOf(kompass, input.Replace(" ", "").ToUpper()) * Math.PI / 16;
+                    return Array.IndexOf(kompass, input.Replace(" ", "").ToUpper()) * Math.PI / 8;
                 }
                 else
                 {
@@ -416,23 +416,23 @@ namespace KooLibWin
                                 // Single group in GradMin: the last two digits before the point
                                 // are minutes. Example: "12345.5" gives 123° 45.5'. Fewer than 3
                                 // digits throws and gives NaN.
-                                emz = einh[0].IndexOf('.');         //	aneinandergeklebt 12345 = 123°45'
-                                if (emz == -1)
-                                    emz = einh[0].Length;
-                                wink = DecParse(einh[0].Substring(emz - 2)) / 60;
-                                wink += int.Parse(einh[0].Substring(0, emz - 2));
+                                pkt = einh[0].IndexOf('.');         //	aneinandergeklebt 12345 = 123°45'
+                                if (pkt == -1)
+                                    pkt = einh[0].Length;
+                                wink = DecParse(einh[0].Substring(pkt - 2)) / 60;
+                                wink += int.Parse(einh[0].Substring(0, pkt - 2));
                                 wink *= grad_rad;
                                 break;
                             case GeodEinheit.GradMinSek:
                                 // Single group in GradMinSek: the two digits before the point are
                                 // seconds and the two before those are minutes. Example: "12345"
                                 // gives 1° 23' 45".
-                                emz = einh[0].IndexOf('.');         //	aneinandergeklebt 12345 = 1°23'45"
-                                if (emz == -1)
-                                    emz = einh[0].Length;
-                                wink = DecParse(einh[0].Substring(emz - 2)) / 3600;
-                                wink += (decimal)int.Parse(einh[0].Substring(emz - 4, 2)) / 60;
-                                wink += int.Parse(einh[0].Substring(0, emz - 4));
+                                pkt = einh[0].IndexOf('.');         //	aneinandergeklebt 12345 = 1°23'45"
+                                if (pkt == -1)
+                                    pkt = einh[0].Length;
+                                wink = DecParse(einh[0].Substring(pkt - 2)) / 3600;
+                                wink += (decimal)int.Parse(einh[0].Substring(pkt - 4, 2)) / 60;
+                                wink += int.Parse(einh[0].Substring(0, pkt - 4));
                                 wink *= grad_rad;
                                 break;
                             default:
@@ -490,7 +490,7 @@ namespace KooLibWin
                     {
                         pk = new string[] { ":", ":", "" };
                     }
-                    else if ((einheit & GeodEinheit.GradMinSek) == GeodEinheit.Einheit)
+                    else if ((einheit & GeodEinheit.Einheit) == GeodEinheit.Einheit)
                     {
                         pk = new string[] { "°", "'", "\"" };
                     }

@@ -209,6 +209,7 @@ public class Lokal
                 lok.Rech(ref z, ref y1, ref z1, ref SB1, ref SB2, ref steuer);
                 geZen.Rech(ref z, ref y1, ref z1, ref SB1, ref SB2, ref steuer);
 
+                pos.bereich = new float[4];
                 pos.bereich[0] = (float)y1;
                 pos.bereich[1] = (float)z;
                 pos.bereich[2] = (float)y;

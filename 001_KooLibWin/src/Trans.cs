@@ -43,16 +43,16 @@ namespace KooLibWin
                 {
                     Parameter = new double[7];
 
-                    // The inverse shift here is built from the forward coefficients. The inverse
-                    // coefficients below divide by the determinant
+                    // The inverse coefficients divide by the determinant
                     // trans[2]*trans[4]+trans[3]*trans[5]. A zero determinant gives infinities,
-                    // not an exception, so fehler stays false.
-                    Parameter[0] = -(trans[2] * trans[0]) + trans[3] * trans[1];
-                    Parameter[1] = -(trans[5] * trans[0]) - trans[4] * trans[1];
+                    // not an exception, so fehler stays false. The inverse shift is built from
+                    // the inverse coefficients.
                     Parameter[2] = trans[4] / (trans[2] * trans[4] + trans[3] * trans[5]);
                     Parameter[3] = -trans[3] / (trans[2] * trans[4] + trans[3] * trans[5]);
                     Parameter[4] = trans[2] / (trans[2] * trans[4] + trans[3] * trans[5]);
                     Parameter[5] = -trans[5] / (trans[2] * trans[4] + trans[3] * trans[5]);
+                    Parameter[0] = -(Parameter[2] * trans[0]) + Parameter[3] * trans[1];
+                    Parameter[1] = -(Parameter[5] * trans[0]) - Parameter[4] * trans[1];
                     // The height shift inverts by changing its sign only.
                     Parameter[6] = -trans[6];
                 }
@@ -248,13 +248,14 @@ namespace KooLibWin
                 bool fehlerfrei;
                 try
                 {
-                    // With one active point, only a shift is fitted. It uses index 0 even if that
-                    // pair is inactive. Because y is flipped, the y shift adds xy[0][1]; for
-                    // example, XY=(10,5) and xy=(2,3) give a shift of (8,8).
+                    // With one active point, only a shift is fitted, from the active pair.
+                    // Because y is flipped, the y shift adds xy[a][1]; for example, XY=(10,5) and
+                    // xy=(2,3) give a shift of (8,8).
                     if (i == 1)
                     {
-                        Parameter[0] = XY[0][0] - xy[0][0];
-                        Parameter[1] = XY[0][1] + xy[0][1];
+                        int a = aktiv.IndexOf(true);
+                        Parameter[0] = XY[a][0] - xy[a][0];
+                        Parameter[1] = XY[a][1] + xy[a][1];
                         Parameter[2] = 1;
                         Parameter[3] = 0;
                         Parameter[4] = 1;
