@@ -32,9 +32,12 @@ namespace KooLibWin.Tests
 
         public void Dispose()
         {
-            Feld<bool>("geändert", false);
-            Form.Close();
-            Form.Dispose();
+            if (!Form.IsDisposed)
+            {
+                Feld<bool>("geändert", false);
+                Form.Close();
+                Form.Dispose();
+            }
             Directory.Delete(Ordner, true);
         }
 
@@ -113,14 +116,16 @@ namespace KooLibWin.Tests
         internal List<string> Mit(Action handler, params Action<Form>[] antworten)
         {
             Queue<Action<Form>> offen = new Queue<Action<Form>>(antworten);
-            HashSet<Form> gesehen = new HashSet<Form>();
+            Dictionary<Form, int> gesehen = new Dictionary<Form, int>();
             List<string> dialoge = new List<string>();
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
+                // a dialog is answered on its third tick, once its modal loop surely runs
                 Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible);
-                if (f == null || gesehen.Contains(f)) return;
-                gesehen.Add(f);
+                if (f == null) return;
+                gesehen[f] = gesehen.ContainsKey(f) ? gesehen[f] + 1 : 1;
+                if (gesehen[f] != 3) return;
                 dialoge.Add(f.GetType().Name);
                 if (offen.Count == 0) { f.BeginInvoke(new Action(() => f.DialogResult = DialogResult.Cancel)); return; }
                 Action<Form> antwort = offen.Dequeue();
@@ -131,6 +136,43 @@ namespace KooLibWin.Tests
             finally { timer.Stop(); timer.Dispose(); }
             return dialoge;
         }
+
+        /// <summary>The test map: 10 m a pixel in Gauß-Krüger on DHDN, north up, from 3500000 / 5600000.</summary>
+        internal static double[] Gk(double x, double y)
+        {
+            return new[] { 3500000 + 10 * x, 5600000 - 10 * y };
+        }
+
+        /// <summary>A corner line as the program writes it: longitude, latitude in system 0 / WGS84.</summary>
+        internal static string Ecke(string art, double x, double y, string nachbar = "*")
+        {
+            string[] s;
+            new Rech(Hilfe.Sys(7, 1), Hilfe.Geo()).Punkt(Gk(x, y), out s, false, 1);
+            return "$GPM" + art + ",1," + s[2].Trim() + "," + s[1].Trim() + "," + nachbar;
+        }
+
+        /// <summary>Writes the image and, unless zeilen is null, a .CAL beside it.</summary>
+        internal string Karte(string name, params string[] zeilen)
+        {
+            string bild = Bild(name);
+            if (zeilen != null)
+                File.WriteAllLines(Path.ChangeExtension(bild, ".CAL"), zeilen);
+            return bild;
+        }
+
+        internal static string[] Ecken(int breite = 400, int hoehe = 300)
+        {
+            return new[] { Ecke("TL", 0, 0), Ecke("TR", breite - 1, 0), Ecke("BR", breite - 1, hoehe - 1), Ecke("BL", 0, hoehe - 1) };
+        }
+
+        /// <summary>Loads the image through the menu, answering the dialogs that follow.</summary>
+        internal List<string> Laden(string bild, params Action<Form>[] danach)
+        {
+            Feld<OpenFileDialog>("openFileDialog1").FileName = bild;
+            return Mit(() => Klick("bildLadenToolStripMenuItem"), new[] { Annehmen() }.Concat(danach).ToArray());
+        }
+
+        internal Trans.Kart Kart { get { return Feld<Trans.Kart>("transkart"); } }
 
         internal string Bild(string name, int breite = 400, int hoehe = 300)
         {
