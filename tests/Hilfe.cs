@@ -20,9 +20,7 @@ namespace KooLibWin.Tests
         /// <summary>WGS84 geographic in decimal degrees, datum set.</summary>
         internal static position Geo(int datum = 0)
         {
-            position p = Position.Get(0);
-            p.Datum = datum;
-            return p;
+            return Sys(0, datum);
         }
 
         internal static position Sys(int id, int datum = 0)

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -99,7 +98,7 @@ namespace KooLibWin.Tests
                 // not picked yet (the button is disabled then, so its Click is raised directly);
                 // a zone system with empty fields
                 Button speich = o.Feld<Button>("buttonSpeich");
-                o.Mit(() => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(speich, new object[] { EventArgs.Empty }), o.Meldung());
+                o.Mit(() => Oberflaeche.Ausloesen(speich, "Click", EventArgs.Empty), o.Meldung());
                 Assert.Contains("Erst Punkt auswählen", o.Meldungen[0]);
                 string[] gk, utm = Utm(300, 50, out gk);
                 o.Mit(() => Punkt(o, 20, 30, "UTM", "", "", ""), o.Meldung());

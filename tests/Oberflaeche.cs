@@ -62,12 +62,15 @@ namespace KooLibWin.Tests
             if (o is ToolStripItem t) t.PerformClick(); else ((Button)o).PerformClick();
         }
 
-        /// <summary>Raises a mouse event through the control's protected On{art} method.</summary>
+        /// <summary>Raises an event through the control's protected On{art} method.</summary>
+        internal static void Ausloesen(Control c, string art, EventArgs e)
+        {
+            typeof(Control).GetMethod("On" + art, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { e });
+        }
+
         internal void Maus(string control, string art, MouseButtons taste, int x, int y)
         {
-            Control c = Feld<Control>(control);
-            typeof(Control).GetMethod("On" + art, BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(c, new object[] { new MouseEventArgs(taste, 1, x, y, 0) });
+            Ausloesen(Feld<Control>(control), art, new MouseEventArgs(taste, 1, x, y, 0));
         }
 
         /// <summary>Answer for a message box: records its text and presses the button.</summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using KartKal;
 using Xunit;
@@ -130,8 +129,7 @@ namespace KooLibWin.Tests
                 Control box = f.Controls[0];
                 box.Dock = DockStyle.None;
                 box.Size = new Size(400, 400);
-                typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(box, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 400, 400)) });
+                Oberflaeche.Ausloesen(box, "Paint", new PaintEventArgs(g, new Rectangle(0, 0, 400, 400)));
                 // NW: right and bottom edges linked (blue), top and left not (red); SO all red
                 Assert.Equal(Color.Blue.ToArgb(), bild.GetPixel(198, 100).ToArgb());
                 Assert.Equal(Color.Blue.ToArgb(), bild.GetPixel(100, 198).ToArgb());
