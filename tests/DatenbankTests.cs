@@ -99,5 +99,22 @@ namespace KooLibWin.Tests
                 Assert.DoesNotContain("UTM", Bereich.PositionNames(0, 85 * G));
             });
         }
+
+        [Fact]
+        public void Umrechnung_in_System_ueber_Datumsgrenze()
+        {
+            // transverse Mercator on 178.75°E, area from 170°E across ±180° to 170°W
+            position p = Hilfe.Pos(PosTyp.Projiziert | PosTyp.Transverse_Merca, 0, 1, 0, 178.75 * G, 500000, 10000000, 0.9996, 0, 6, 6, -183);
+            p.bereich = new[] { (float)(10 * G), (float)(-170 * G), (float)(-30 * G), (float)(170 * G) };
+            Rech r = new Rech(Hilfe.Geo(), p);
+            for (int i = 0; i < 3; i++)
+            {
+                double[] en;
+                string f = (i < 2 ? r : new Rech(Hilfe.Geo(), p)).Punkt(new[] { -179.5 * G, -16.5 * G }, out en, false);
+                Assert.Equal("", f);
+                Assert.Equal(686787.059, en[0], 2);
+                Assert.Equal(8174945.767, en[1], 2);
+            }
+        }
     }
 }

@@ -14,15 +14,15 @@ namespace KooLibWin
         string string1 = "Bereichcheck\r\nPunkt außerhalb";
         internal BereichCheck(datum dat, position pos)
         {
-            ber[0] = pos.bereich;
-            ber[1] = dat.bereich;
+            ber[0] = dat.bereich;
+            ber[1] = pos.bereich;
         }
         internal void Rech(ref double laenge, ref double breite, ref double dummy1, ref StringBuilder Fehler, ref StringBuilder zone, ref Steuerung steuer)
         {
+            // The same wrap handling as in Bereich, on copies: the bereich arrays are shared.
+            float[][] ber = { (float[])this.ber[0].Clone(), (float[])this.ber[1].Clone() };
             for (int i = 0; i < 2; i++)
             {
-            // The same wrap handling as in Bereich. It modifies the shared bereich arrays on every
-            // call.
             if (ber[i][1] < ber[i][3])
             {
                 ber[i][1] += (float)(Math.PI * 2);
@@ -37,7 +37,7 @@ namespace KooLibWin
                     ber[i][0] = +(float)(Math.PI / 2);
             }
             if (ber[i][3] > laenge || ber[i][1] < laenge || ber[i][2] > breite || ber[i][0] < breite)
-                Fehler.Append(string1 + (i == 0 ? " System\r\n" : " Datum\r\n"));
+                Fehler.Append(string1 + (i == 0 ? " Datum\r\n" : " System\r\n"));
             }
         }
     }
