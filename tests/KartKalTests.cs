@@ -103,6 +103,10 @@ namespace KooLibWin.Tests
                 string[] gk, utm = Utm(300, 50, out gk);
                 o.Mit(() => Punkt(o, 20, 30, "UTM", "", "", ""), o.Meldung());
                 Assert.Contains("Erst Koordinate eingeben", o.Meldungen[1]);
+                // and one without a zone field: the hidden zone box is not asked
+                o.Mit(() => Punkt(o, 20, 30, "Gauß-Krüger 3°", "", "", ""), o.Meldung());
+                Assert.Contains("Erst Koordinate eingeben", o.Meldungen[2]);
+                Assert.Equal(0, o.Kart.count);
 
                 Punkt(o, 20.5, 30, "Gauß-Krüger 3°", Oberflaeche.Gk(20.5, 30).Select(v => v.ToString(Global.nFEn)).Prepend("").ToArray());
                 Assert.Equal(new[] { 20.5, 30 }, o.Kart.xy[0]);

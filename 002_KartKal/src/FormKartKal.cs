@@ -929,9 +929,8 @@ namespace KartKal
 			}
 			else
 			{
-				// The message appears only when all four boxes satisfy "visible and empty, or
-				// hidden with text"; any other mix goes on to Add.
-				if (textBoxKoo1.Visible == (textBoxKoo1.Text.Length == 0) && textBoxKoo2.Visible == (textBoxKoo2.Text.Length == 0) && textBoxKoo3.Visible == (textBoxKoo3.Text.Length == 0) && textBoxKoo4.Visible == (textBoxKoo4.Text.Length == 0))
+				// The message appears when every visible box is empty.
+				if (!textBoxKoo1.Visible | (textBoxKoo1.Text.Length == 0) && !textBoxKoo2.Visible | (textBoxKoo2.Text.Length == 0) && !textBoxKoo3.Visible | (textBoxKoo3.Text.Length == 0) && !textBoxKoo4.Visible | (textBoxKoo4.Text.Length == 0))
 				{
 					MessageBox.Show("Erst Koordinate eingeben");
 					return;
