@@ -23,6 +23,8 @@ namespace KooLibWin.Tests
             string aus = Lauf("Geographisch Grad", "WGS84", "Gauß-Krüger 3°", "DHDN", "50.5", "9.5");
             Assert.Contains("Rechtswert: 3535548.7", aus);
             Assert.Contains("Hochwert: 5596143.8", aus);
+            // on the ellipsoid: the given height of 500 m is not used
+            Assert.Contains("X: 4177659.857", Lauf("Geographisch Grad", "WGS84", "Geozentrisch XYZ", "WGS84", "48.137", "11.575", "500"));
             Assert.Contains("steht nicht in der Datenbank", Lauf("Geographisch Grad", "WGS84", "Gaus-Krüger", "DHDN", "50.5", "9.5"));
             Assert.Contains("Datum \"WGS 84\"", Lauf("Geographisch Grad", "WGS 84", "UTM", "WGS84", "50.5", "9.5"));
         }

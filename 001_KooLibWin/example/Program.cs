@@ -4,8 +4,10 @@ namespace KooLibWin.Beispiel
 {
     /// <summary>
     /// Rechnet eine Koordinate von einem benannten System und Datum in ein anderes um.
-    /// Aufruf: Beispiel QuellSystem QuellDatum ZielSystem ZielDatum [Zone] Wert1 Wert2 [Höhe]
+    /// Aufruf: Beispiel QuellSystem QuellDatum ZielSystem ZielDatum [Zone] Wert1 Wert2 [Wert3]
     /// Die Werte stehen in den Feldern, die das Quellsystem bezeichnet (geographisch: Breite, Länge).
+    /// Gerechnet wird auf dem Ellipsoid: eine Höhe wird nicht verwendet, ein geozentrischer Punkt
+    /// (X Y Z) wird auf das Ellipsoid gelegt.
     /// </summary>
     public static class Program
     {
@@ -13,7 +15,8 @@ namespace KooLibWin.Beispiel
         {
             if (args.Length < 6)
             {
-                Console.WriteLine("Aufruf: Beispiel QuellSystem QuellDatum ZielSystem ZielDatum [Zone] Wert1 Wert2 [Höhe]");
+                Console.WriteLine("Aufruf: Beispiel QuellSystem QuellDatum ZielSystem ZielDatum [Zone] Wert1 Wert2 [Wert3]\n" +
+                    "Gerechnet wird auf dem Ellipsoid: eine Höhe wird nicht verwendet, ein geozentrischer Punkt (X Y Z) wird auf das Ellipsoid gelegt.");
                 return 2;
             }
             position quelle, ziel;
@@ -27,6 +30,7 @@ namespace KooLibWin.Beispiel
                 ein[erstes + i - 4] = args[i];
 
             // Über geographische Koordinaten im Datum der Quelle, damit das Ziel als Text ausgegeben wird.
+            // Dieser zweite Schritt beginnt mit der Höhe 0, daher liegt der Punkt auf dem Ellipsoid.
             position geo = Position.Get(0);
             geo.Datum = quelle.Datum;
             double[] laengeBreite;
