@@ -591,7 +591,7 @@ namespace KartKal
 			Pen p = new Pen(Color.Red, 4f);
 			if (transkart.count > 0)
 			{
-				double[][] xy = transkart.xy.ToArray();
+				List<double[]> xy = transkart.xy;
 				foreach (double[] pl in xy)
 				{
 					// Control points are marked by 20-pixel circles centred on their image
@@ -609,7 +609,7 @@ namespace KartKal
 			g.DrawRectangle(p, recPic3Pic1);
 			if (transkart.count > 0)
 			{
-				double[][] xy = transkart.xy.ToArray();
+				List<double[]> xy = transkart.xy;
 				foreach (double[] pl2 in xy)
 				{
 					g.FillEllipse(new SolidBrush(Color.Red), (int)(pl2[0] * fakPic3) - 4, (int)(pl2[1] * fakPic3) - 4, 8, 8);
@@ -641,7 +641,7 @@ namespace KartKal
 			if (transkart.count > 0)
 			{
 				p1.Color = Color.Red;
-				double[][] xy = transkart.xy.ToArray();
+				List<double[]> xy = transkart.xy;
 				foreach (double[] pl in xy)
 				{
 					g.DrawEllipse(p1, (int)((pl[0] - (double)pic2srcrec.X) * 10.0 - 5.0), (int)((pl[1] - (double)pic2srcrec.Y) * 10.0 - 5.0), 10, 10);
