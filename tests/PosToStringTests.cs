@@ -129,6 +129,7 @@ namespace KooLibWin.Tests
         [Theory]
         [InlineData(-30, 85, "Y")]
         [InlineData(100, 86, "Z")]
+        [InlineData(0.0644, 86, "Z")]      // easting digits 00500
         [InlineData(-120, -81, "A")]
         [InlineData(45, -88, "B")]
         public void UPS_Zonenbuchstabe_und_MGRS_zurueck(double lon, double lat, string buchstabe)

@@ -43,9 +43,11 @@ namespace KooLibWin.Tests
         [InlineData("LCC1", 4.1, 47.3, double.NaN, double.NaN, 0)]
         [InlineData("LCC2", -1.2, 45.1, double.NaN, double.NaN, 0)]
         [InlineData("LAEA", 5, 50, 3962799.45, 2999718.85, 0.01)]
+        [InlineData("LAEA", 120, 70, double.NaN, double.NaN, 0)]
         [InlineData("OStereo", 6, 53, 196105.283, 557057.739, 0.01)]
         [InlineData("PolarSued", 120, -75, 7255380.79, 7053389.56, 0.01)]
         [InlineData("PolarNord", 44, 73, 3320416.75, 632668.43, 0.5)]
+        [InlineData("PolarNord", 0, 90, 2e6, 2e6, 0)]
         [InlineData("Swissgrid", 7.43958333, 46.95240556, 600000, 200000, 0.01)]
         [InlineData("Swissgrid", 8.5, 47.3, double.NaN, double.NaN, 0)]
         public void Vorwaerts_und_zurueck(string art, double lon, double lat, double ost, double nord, double toleranz)
@@ -64,6 +66,25 @@ namespace KooLibWin.Tests
             string f = new Rech(p, geo).Punkt(new[] { "", Global.ToString(en[0], 4, 1, true), Global.ToString(en[1], 4, 1, true), "0" }, out z);
             Assert.DoesNotContain("Rechen", f);
             PosToStringTests.Gleich(lon, lat, z, 0.001);
+        }
+
+        [Theory]
+        [InlineData("Cassini", 2, 51)]
+        [InlineData("LCC1", 3, 46.8)]
+        [InlineData("OStereo", 2, 52)]
+        [InlineData("Krovak", 2, 49.5)]
+        [InlineData("Swissgrid", 2, 47)]
+        public void Mittelmeridian_an_der_Datumsgrenze(string art, int index, double lat)
+        {
+            // moved to 179.5°E, the point 1° east of it at 179.5°W lands where 1° east of the own
+            // meridian does
+            position p = Proj(art), q = Proj(art);
+            p.Parameter[index] = 179.5 * G;
+            double[] en, soll;
+            new Rech(Hilfe.Geo(q.Datum), q).Punkt(new[] { q.Parameter[index] + G, lat * G }, out soll, false);
+            new Rech(Hilfe.Geo(p.Datum), p).Punkt(new[] { -179.5 * G, lat * G }, out en, false);
+            Assert.Equal(soll[0], en[0], 3);
+            Assert.Equal(soll[1], en[1], 3);
         }
 
         [Fact]

@@ -6,7 +6,7 @@ namespace KooLibWin
 {
     /// <summary>
     /// Appends a warning for each area the point lies outside of. The point itself is left
-    /// unchanged, apart from a possible 2π shift of laenge.
+    /// unchanged, apart from a 2π shift of laenge where the system's area crosses ±π.
     /// </summary>
     internal class BereichCheck
     {
@@ -23,11 +23,13 @@ namespace KooLibWin
             float[][] ber = { (float[])this.ber[0].Clone(), (float[])this.ber[1].Clone() };
             for (int i = 0; i < 2; i++)
             {
+            // Each area is tested with its own shift; only the system's goes on to the projection.
+            double l = laenge;
             if (ber[i][1] < ber[i][3])
             {
                 ber[i][1] += (float)(Math.PI * 2);
-                if (laenge < 0)
-                    laenge = laenge + (Math.PI * 2);
+                if (l < 0)
+                    l = l + (Math.PI * 2);
             }
             if (ber[i][0] < ber[i][2])
             {
@@ -36,8 +38,10 @@ namespace KooLibWin
                 else
                     ber[i][0] = +(float)(Math.PI / 2);
             }
-            if (ber[i][3] > laenge || ber[i][1] < laenge || ber[i][2] > breite || ber[i][0] < breite)
+            if (ber[i][3] > l || ber[i][1] < l || ber[i][2] > breite || ber[i][0] < breite)
                 Fehler.Append(string1 + (i == 0 ? " Datum\r\n" : " System\r\n"));
+            if (i == 1)
+                laenge = l;
             }
         }
     }

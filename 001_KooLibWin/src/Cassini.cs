@@ -154,6 +154,8 @@ namespace KooLibWin
         sinphi = Math.Sin(breite);
         tanphi = sinphi/cosphi;
         lamdif = laenge - Cass_Origin_Long;
+        // Within ±π also across the antimeridian.
+        Global.LaengeCheck(ref lamdif);
         //Querkrümmungsradius der Erde
         rho2 = Math.Sqrt(1d - es2 * sinphi * sinphi);
         double rho = Cass_a / rho2;

@@ -851,12 +851,11 @@ namespace KooLibWin
                                 posit.bereich[i] = bin.ReadSingle();
                             }
                             List<double> doubs = new List<double>();
-                            // do-while always reads at least one double, even when the record
-                            // holds no parameters.
-                            do
+                            // A record may hold no parameters at all.
+                            while (strom.Position < end)
                             {
                                 doubs.Add(bin.ReadDouble());
-                            } while (strom.Position < end);
+                            }
                             posit.Parameter = doubs.ToArray();
                             
                             return posit;
@@ -914,10 +913,10 @@ namespace KooLibWin
                                 posit.bereich[i] = bin.ReadSingle();
                             }
                             List<double> doubs = new List<double>();
-                            do
+                            while (strom.Position < end)
                             {
                                 doubs.Add(bin.ReadDouble());
-                            } while (strom.Position < end);
+                            }
                             posit.Parameter = doubs.ToArray();
 
                             return posit;

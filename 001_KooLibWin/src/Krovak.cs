@@ -132,7 +132,10 @@ namespace KooLibWin
           double esin = e*Math.Sin(breite);
           double S = 2.0*(Math.Atan(t0*Math.Pow(Math.Tan(breite/2.0 + Math.PI/4.0), B)/
             Math.Pow(((1.0 + esin)/(1.0 - esin)), (e*B/2.0))) - Math.PI/4.0);
-          double Del = B*(lamc - laenge);
+          // The difference to lamc within ±π, also across the antimeridian.
+          double Del = lamc - laenge;
+          Global.LaengeCheck(ref Del);
+          Del *= B;
           double cS = Math.Cos(S);
           double U = Math.Asin(Math.Cos(alphac)*Math.Sin(S) + Math.Sin(alphac)*cS*Math.Cos(Del));
           double D = Math.Asin(cS*Math.Sin(Del)/Math.Cos(U));

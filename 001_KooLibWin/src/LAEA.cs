@@ -91,14 +91,14 @@ internal class LAEA
                     sA1 = Math.Cos(cosaL);
                     sA2 = Math.Sin(cosaL);
 
-                    q = Math.Asin(sA1 * sinbetao + sq * sA2 * cosbetao / S);
+                    // At the origin S is 0 and the point is the origin itself.
+                    q = Math.Asin(sA1 * sinbetao + (S == 0 ? 0 : sq * sA2 * cosbetao / S));
 
                     e22 = e2 * e2;
                     e2qu = e22 * e2;
 
-                    // Atan, not Atan2, is used here, so longitude differences beyond ±π/2 from
-                    // lambdaO fold into that range.
-                    laenge = lambdaO + Math.Atan(laenge * sA2 / (D * S * cosbetao * sA1 - D * D * breite * sinbetao * sA2));
+                    // Atan2 keeps longitude differences beyond ±π/2 from lambdaO.
+                    laenge = lambdaO + Math.Atan2(laenge * sA2, D * S * cosbetao * sA1 - D * D * breite * sinbetao * sA2);
                     // Converts the authalic latitude back to geodetic latitude with a series in e2
                     // up to e2³, not by iteration.
                     breite = q + ((e2 / 3) + (31 * e22 / 180) + (517 * e2qu / 5040)) * Math.Sin(2 * q)

@@ -48,9 +48,9 @@ namespace KooLibWin
           double t1 = trech(parameter[4], sin1);
           double t2 = trech(parameter[5], sin2);
           double tF = trech(parameter[2], Math.Sin(parameter[2]));
-          // n comes from both parallels. Equal parallels give 0/0, and the resulting NaN shows up
-          // only in results, not as fehler.
-          n = (Math.Log(m1) - Math.Log(m2)) / (Math.Log(t1) - Math.Log(t2));
+          // n comes from both parallels. Equal parallels are a cone with one standard parallel,
+          // where n is its sine.
+          n = parameter[4] == parameter[5] ? sin1 : (Math.Log(m1) - Math.Log(m2)) / (Math.Log(t1) - Math.Log(t2));
           F = m1 / (n * Math.Pow(t1, n));
           rO = a * F * Math.Pow(tF, n);
         }
@@ -133,7 +133,10 @@ namespace KooLibWin
           double t = Math.Tan(Math.PI / 4.0 - breite / 2.0) / Math.Pow((1.0 - esin) / (1.0 + esin), ehalbe);
           // The same kO as in rO, so the grid origin and the point radius use the same scale.
           double r = a * F * Math.Pow(t, n) * kO;
-          double theta = n * (laenge - lambdaO);
+          // The difference to lambdaO within ±π, also across the antimeridian.
+          double theta = laenge - lambdaO;
+          Global.LaengeCheck(ref theta);
+          theta *= n;
           laenge = FE + r * Math.Sin(theta) / einheit;
           breite = FN + (rO - r * Math.Cos(theta)) / einheit;
         }

@@ -104,7 +104,10 @@ namespace KooLibWin
                 {
                     double Sinbreite = Math.Sin(breite);
                     double t = c * Math.Pow((1.0 + Sinbreite) / (1.0 - Sinbreite) * Math.Pow((1.0 - e * Sinbreite) / (1.0 + e * Sinbreite), e), n);
-                    double eto = n * (laenge - lambdaO);
+                    // The difference to lambdaO within ±π, also across the antimeridian.
+                    double eto = laenge - lambdaO;
+                    Global.LaengeCheck(ref eto);
+                    eto *= n;
                     double ersetzer = (t - 1.0) / (t + 1.0);
                     double cosasin = Math.Cos(Math.Asin(ersetzer));
                     double coschi = Math.Cos(chiO);

@@ -170,8 +170,8 @@ namespace KooLibWin
                     }
                     if (Math.Abs(Math.Abs(breite) - (Math.PI / 2.0)) < 0.0000000000001)
                     {
-                        laenge = 0;
-                        breite = 0;
+                        laenge = Polar_False_Easting;
+                        breite = Polar_False_Northing;
                     }
                     else
                     {

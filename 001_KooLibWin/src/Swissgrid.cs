@@ -124,7 +124,10 @@ internal class Swissgrid
                     cosW = Math.Cos(W);
                     rueck = sW / cosW;
 
-                    aq = alpha * (laenge - nullLaenge);
+                    // The difference to nullLaenge within ±π, also across the antimeridian.
+                    aq = laenge - nullLaenge;
+                    LaengeCheck(ref aq);
+                    aq *= alpha;
                     rueck1 = Math.Cos(aq);
                     rueck2 = Math.Atan(Math.Sin(aq) / (sinnBK * rueck + cosnBK * rueck1));
                     rueck3 = cosnBK * sW - sinnBK * cosW * rueck1;
