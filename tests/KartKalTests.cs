@@ -21,6 +21,7 @@ namespace KooLibWin.Tests
         [InlineData("karte.jpg", "Programm", "DialogForm", "Passpunkte: 3")]
         [InlineData("karte.gif", "NH-TopTrans", "DialogForm", "Passpunkte: 4")]
         [InlineData("karte.bmp", "nur Ecken", "DialogForm;FormKarte", "Passpunkte: 4")]
+        [InlineData("karte.bmp", "drei Ecken", "DialogForm", "Passpunkte: 3")]
         public void Karte_laden(string name, string cal, string dialoge, string stat)
         {
             using (Oberflaeche o = new Oberflaeche())
@@ -34,6 +35,8 @@ namespace KooLibWin.Tests
                     zeilen = new[] { "$GPMAP," + name + "*" }.Concat(ecken).Concat(new[] { "##7,1" }).ToArray();
                 else if (cal == "nur Ecken")
                     zeilen = new[] { "$GPMAP," + name + "*" }.Concat(ecken).ToArray();
+                else if (cal == "drei Ecken")
+                    zeilen = new[] { "$GPMAP," + name + "*" }.Concat(ecken.Take(3)).Concat(new[] { "##7,1" }).ToArray();
                 string bild = o.Karte(name, zeilen);
 
                 Assert.Equal(dialoge, string.Join(";", o.Laden(bild, Oberflaeche.Karte("Gauß-Krüger 3°"))));
@@ -97,6 +100,9 @@ namespace KooLibWin.Tests
             {
                 // not picked yet (the button is disabled then, so its Click is raised directly);
                 // a zone system with empty fields
+                // forward with no point shown leaves nothing to switch off
+                o.Klick("buttonVor");
+                o.Feld<CheckBox>("checkBoxAktiv").Checked ^= true;
                 Button speich = o.Feld<Button>("buttonSpeich");
                 o.Mit(() => Oberflaeche.Ausloesen(speich, "Click", EventArgs.Empty), o.Meldung());
                 Assert.Contains("Erst Punkt auswählen", o.Meldungen[0]);
@@ -239,6 +245,9 @@ namespace KooLibWin.Tests
                 // loading it again in another window gives the same points
                 using (Oberflaeche n = new Oberflaeche())
                 {
+                    // with no image there is nothing to save, and it is said
+                    n.Mit(() => n.Klick("kalibrierungSpeichernToolStripMenuItem"), n.Meldung());
+                    Assert.Contains("Kalibrierungsdatei nicht gespeichert", n.Meldungen[0]);
                     Assert.Equal("DialogForm", string.Join(";", n.Laden(bild)));
                     Assert.Equal(xy, n.Kart.xy.Take(2));
                     Assert.Equal(sxy, n.Kart.sXYl.Take(2));
@@ -269,6 +278,16 @@ namespace KooLibWin.Tests
                 Assert.Equal(Global.Parse(soll[1]), Global.Parse(utm[1]), 0.5);
                 Assert.True(o.Feld<bool>("geändert"));
             }
+            // a system that names no usual datum, picked while the first datum is shown already
+            Dateien.Gesichert(() =>
+            {
+                Position.Add(Hilfe.Sys(6, int.MaxValue), "Ostwert ohne Datum");
+                using (Oberflaeche o = new Oberflaeche())
+                {
+                    o.Laden(o.Bild("karte.bmp"), Oberflaeche.Karte("Ostwert ohne Datum"));
+                    Assert.Equal(0, o.Feld<position>("kartpos").Datum);
+                }
+            });
         }
 
         [Fact]

@@ -62,7 +62,10 @@ namespace KartKal
                 // stopping once the size drops below 1.
                 while (txwidth > hBreite && fnt.Size >= 1)
                 {
+                    // Each smaller font replaces the one before, which is released.
+                    Font alt = fnt;
                     fnt = new Font(fnt.FontFamily, fnt.Size - 1);
+                    if (alt != Font) alt.Dispose();
                     txwidth = (int)e.Graphics.MeasureString(text, fnt).Width;
                 }
 
@@ -70,8 +73,11 @@ namespace KartKal
                 // left edge.
                 TL.X = TL.X + (hBreite / 2) - (txwidth / 2);
                 TL.Y = TL.Y + ((BL.Y - TL.Y) / 2);
-                e.Graphics.DrawString(text, fnt, new SolidBrush(Color.Black), TL);
+                e.Graphics.DrawString(text, fnt, Brushes.Black, TL);
+                if (fnt != Font) fnt.Dispose();
             }
+            blue.Dispose();
+            red.Dispose();
         }
     }
 

@@ -242,7 +242,10 @@ namespace KartKal
 		{
 			if (e.Button == MouseButtons.Left)
 			{
+				// The cursor loaded at MouseDown is released here.
+				Cursor alt = pictureBox1.Cursor;
 				pictureBox1.Cursor = Cursors.Cross;
+				if (alt != Cursors.Cross) alt.Dispose();
 				if (!pic1set)
 				{
 					return;
@@ -294,7 +297,7 @@ namespace KartKal
 			geändert = false;
 			checkBoxAktiv.Enabled = false;
 			// Only the size is taken here; the pixels are read from the file again at each draw.
-			bildsize = Image.FromFile(openFileDialog1.FileName).Size;
+			using (Image bild = Image.FromFile(openFileDialog1.FileName)) bildsize = bild.Size;
 			labelStat.Text = "";
 			int formwidth;
 			if (bildsize.Width < pictureBox1.Width)
@@ -449,11 +452,11 @@ namespace KartKal
 					bool b1 = transkart.count < 2;
 					comboBoxSys.SelectedIndex = systeme.IndexOf(kartpos.ID);
 					comboBoxDat.SelectedIndex = datums.IndexOf(kartpos.Datum);
-					if (tmpTL[1] != "" && tmpTL[2] != "" && transkart.Add(new double[2], tmpTL, tmpPosKt))
+					if (!string.IsNullOrEmpty(tmpTL[1]) && !string.IsNullOrEmpty(tmpTL[2]) && transkart.Add(new double[2], tmpTL, tmpPosKt))
 					{
 						transkart.aktiv[transkart.count - 1] = b1;
 					}
-					if (tmpTR[1] != "" && tmpTR[2] != "" && transkart.Add(new double[2]
+					if (!string.IsNullOrEmpty(tmpTR[1]) && !string.IsNullOrEmpty(tmpTR[2]) && transkart.Add(new double[2]
 					{
 						(long)bildsize.Width - 1L,
 						0.0
@@ -461,7 +464,7 @@ namespace KartKal
 					{
 						transkart.aktiv[transkart.count - 1] = b1;
 					}
-					if (tmpBL[1] != "" && tmpBL[2] != "" && transkart.Add(new double[2]
+					if (!string.IsNullOrEmpty(tmpBL[1]) && !string.IsNullOrEmpty(tmpBL[2]) && transkart.Add(new double[2]
 					{
 						0.0,
 						(long)bildsize.Height - 1L
@@ -469,7 +472,7 @@ namespace KartKal
 					{
 						transkart.aktiv[transkart.count - 1] = b1;
 					}
-					if (tmpBR[1] != "" && tmpBR[2] != "" && transkart.Add(new double[2]
+					if (!string.IsNullOrEmpty(tmpBR[1]) && !string.IsNullOrEmpty(tmpBR[2]) && transkart.Add(new double[2]
 					{
 						(long)bildsize.Width - 1L,
 						(long)bildsize.Height - 1L
@@ -498,11 +501,11 @@ namespace KartKal
 					transkart = new KooLibWin.Trans.Kart(kartpos);
 					formKarte.Dispose();
 					calok = true;
-					if (tmpTL[1] != "" && tmpTL[2] != "")
+					if (!string.IsNullOrEmpty(tmpTL[1]) && !string.IsNullOrEmpty(tmpTL[2]))
 					{
 						transkart.Add(new double[2], tmpTL, tmpPosKt);
 					}
-					if (tmpTR[1] != "" && tmpTR[2] != "")
+					if (!string.IsNullOrEmpty(tmpTR[1]) && !string.IsNullOrEmpty(tmpTR[2]))
 					{
 						transkart.Add(new double[2]
 						{
@@ -510,7 +513,7 @@ namespace KartKal
 							0.0
 						}, tmpTR, tmpPosKt);
 					}
-					if (tmpBL[1] != "" && tmpBL[2] != "")
+					if (!string.IsNullOrEmpty(tmpBL[1]) && !string.IsNullOrEmpty(tmpBL[2]))
 					{
 						transkart.Add(new double[2]
 						{
@@ -518,7 +521,7 @@ namespace KartKal
 							(long)bildsize.Height - 1L
 						}, tmpBL, tmpPosKt);
 					}
-					if (tmpBR[1] != "" && tmpBR[2] != "")
+					if (!string.IsNullOrEmpty(tmpBR[1]) && !string.IsNullOrEmpty(tmpBR[2]))
 					{
 						transkart.Add(new double[2]
 						{
@@ -566,7 +569,7 @@ namespace KartKal
 			}
 			pictureBox3.Width = formheight;
 			pictureBox3.Height = formwidth;
-			g.DrawImage(Image.FromFile(bilddatei), new Rectangle(0, 0, formheight, formwidth), new Rectangle(0, 0, bildsize.Width, bildsize.Height), GraphicsUnit.Pixel);
+			using (Image bild = Image.FromFile(bilddatei)) g.DrawImage(bild, new Rectangle(0, 0, formheight, formwidth), new Rectangle(0, 0, bildsize.Width, bildsize.Height), GraphicsUnit.Pixel);
 			g.Dispose();
 			// An unmarked copy of the overview is kept so that each redraw can start clean before
 			// the view frame and points are drawn on it.
@@ -587,7 +590,7 @@ namespace KartKal
 				return;
 			}
 			Graphics g = Graphics.FromImage(pic1bild);
-			g.DrawImage(Image.FromFile(bilddatei), pic1dstrec, pic1srcrec, GraphicsUnit.Pixel);
+			using (Image bild = Image.FromFile(bilddatei)) g.DrawImage(bild, pic1dstrec, pic1srcrec, GraphicsUnit.Pixel);
 			Pen p = new Pen(Color.Red, 4f);
 			if (transkart.count > 0)
 			{
@@ -612,11 +615,12 @@ namespace KartKal
 				List<double[]> xy = transkart.xy;
 				foreach (double[] pl2 in xy)
 				{
-					g.FillEllipse(new SolidBrush(Color.Red), (int)(pl2[0] * fakPic3) - 4, (int)(pl2[1] * fakPic3) - 4, 8, 8);
+					g.FillEllipse(Brushes.Red, (int)(pl2[0] * fakPic3) - 4, (int)(pl2[1] * fakPic3) - 4, 8, 8);
 				}
 			}
 			pictureBox3.Image = pic3bild;
 			g.Dispose();
+			p.Dispose();
 		}
 
 		private void pic2bildSet()
@@ -629,7 +633,7 @@ namespace KartKal
 			// Nearest-neighbour sampling keeps single pixels as sharp squares at 10x, so a point
 			// can be placed on a pixel exactly.
 			g.InterpolationMode = InterpolationMode.NearestNeighbor;
-			g.DrawImage(Image.FromFile(bilddatei), pic2dstrec, pic2srcrec, GraphicsUnit.Pixel);
+			using (Image bild = Image.FromFile(bilddatei)) g.DrawImage(bild, pic2dstrec, pic2srcrec, GraphicsUnit.Pixel);
 			Pen p1 = new Pen(Color.Violet, 4f);
 			if (!double.IsNaN(transpkt[0]))
 			{
@@ -649,6 +653,7 @@ namespace KartKal
 			}
 			pictureBox2.Image = pic2bild;
 			g.Dispose();
+			p1.Dispose();
 		}
 
 		private void pictureBox1_MouseMove(object sender, MouseEventArgs e)
@@ -1006,9 +1011,9 @@ namespace KartKal
 			if (int.TryParse(labelCount.Text, out var index))
 			{
 				// RefreshPkt ignores numbers above count, so stepping forward past the last point
-				// leaves the display unchanged.
+				// leaves the display unchanged. With no point shown there is nothing to switch.
 				RefreshPkt(index + 1);
-				checkBoxAktiv.Enabled = true;
+				checkBoxAktiv.Enabled = labelCount.Text != "0";
 				buttonSpeich.Enabled = false;
 				textBoxKoo1.Enabled = false;
 				textBoxKoo2.Enabled = false;
@@ -1116,7 +1121,7 @@ namespace KartKal
 			// the next repaint or on MouseLeave.
 			Graphics g = pictureBox3.CreateGraphics();
 			g.DrawImage(pic3bild, 0, 0);
-			g.DrawRectangle(new Pen(Color.Black), e.X - recPic3Pic1.Width / 2, e.Y - recPic3Pic1.Height / 2, recPic3Pic1.Width, recPic3Pic1.Height);
+			g.DrawRectangle(Pens.Black, e.X - recPic3Pic1.Width / 2, e.Y - recPic3Pic1.Height / 2, recPic3Pic1.Width, recPic3Pic1.Height);
 			g.Dispose();
 		}
 
@@ -1214,6 +1219,7 @@ namespace KartKal
 			}
 			catch
 			{
+				MessageBox.Show("Kalibrierungsdatei nicht gespeichert");
 			}
 		}
 
@@ -1606,7 +1612,8 @@ namespace KartKal
 								if (File.Exists(bildDat = Path.Combine(folPath, kRand + ".bmp")))
 								{
 									kRand = "$GPMAP," + kRand + ".bmp*";
-									Size tmpSz = Image.FromFile(bildDat).Size;
+									Size tmpSz;
+									using (Image bild = Image.FromFile(bildDat)) tmpSz = bild.Size;
 									// The last pixel index is used, so the bottom-right corner
 									// maps onto the image's final pixel.
 									xmax = tmpSz.Width - 1;
@@ -1616,7 +1623,8 @@ namespace KartKal
 								else if (File.Exists(bildDat = Path.Combine(folPath, kRand + ".gif")))
 								{
 									kRand = "$GPMAP," + kRand + ".gif*";
-									Size tmpSz2 = Image.FromFile(bildDat).Size;
+									Size tmpSz2;
+									using (Image bild = Image.FromFile(bildDat)) tmpSz2 = bild.Size;
 									xmax = tmpSz2.Width - 1;
 									ymax = tmpSz2.Height - 1;
 									zustand++;
@@ -1624,7 +1632,8 @@ namespace KartKal
 								else if (File.Exists(bildDat = Path.Combine(folPath, kRand + ".jpg")))
 								{
 									kRand = "$GPMAP," + kRand + ".jpg*";
-									Size tmpSz3 = Image.FromFile(bildDat).Size;
+									Size tmpSz3;
+									using (Image bild = Image.FromFile(bildDat)) tmpSz3 = bild.Size;
 									xmax = tmpSz3.Width - 1;
 									ymax = tmpSz3.Height - 1;
 									zustand++;

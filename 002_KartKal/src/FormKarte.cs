@@ -114,8 +114,9 @@ namespace KartKal
             // handler then writes the chosen datum into it.
             kartpos = Position.Get(comboBoxKartSys.SelectedItem.ToString());
             // int.MaxValue means the system names no usual datum, so the first listed datum is
-            // taken. A datum that isn't listed gives -1 and clears the selection.
-            if (kartpos.Datum == int.MaxValue) comboBoxKartDat.SelectedIndex = 0;
+            // taken, also when it is shown already and no change event comes. A datum that isn't
+            // listed gives -1 and clears the selection.
+            if (kartpos.Datum == int.MaxValue) { comboBoxKartDat.SelectedIndex = 0; kartpos.Datum = datums[0]; }
             else comboBoxKartDat.SelectedIndex = datums.IndexOf(kartpos.Datum);
             sys = comboBoxKartSys.SelectedItem.ToString();
         }
