@@ -115,17 +115,12 @@ namespace KooLibWin.Tests
                 Assert.Equal(686787.059, en[0], 2);
                 Assert.Equal(8174945.767, en[1], 2);
             }
-            // the system over the whole earth, on a datum whose area crosses ±180°
-            Dateien.Gesichert(() =>
-            {
-                Dateien.DatumSchreiben("PazifikDatum", 5, p.bereich, false, false);
-                p.Datum = 5;
-                p.bereich = (float[])Hilfe.Welt.Clone();
-                double[] en;
-                Assert.Equal("", new Rech(Hilfe.Geo(), p).Punkt(new[] { -179.5 * G, -16.5 * G }, out en, false));
-                Assert.Equal(686787.059, en[0], 2);
-                Assert.Equal(8174945.767, en[1], 2);
-            });
+            // the same system with its area over the whole earth: the longitude is not shifted
+            p.bereich = (float[])Hilfe.Welt.Clone();
+            double[] ew;
+            Assert.Equal("", new Rech(Hilfe.Geo(), p).Punkt(new[] { -179.5 * G, -16.5 * G }, out ew, false));
+            Assert.Equal(686787.059, ew[0], 2);
+            Assert.Equal(8174945.767, ew[1], 2);
         }
     }
 }

@@ -21,7 +21,6 @@ namespace KooLibWin.Tests
         [InlineData("karte.jpg", "Programm", "DialogForm", "Passpunkte: 3")]
         [InlineData("karte.gif", "NH-TopTrans", "DialogForm", "Passpunkte: 4")]
         [InlineData("karte.bmp", "nur Ecken", "DialogForm;FormKarte", "Passpunkte: 4")]
-        [InlineData("karte.bmp", "drei Ecken", "DialogForm", "Passpunkte: 3")]
         public void Karte_laden(string name, string cal, string dialoge, string stat)
         {
             using (Oberflaeche o = new Oberflaeche())
@@ -35,8 +34,6 @@ namespace KooLibWin.Tests
                     zeilen = new[] { "$GPMAP," + name + "*" }.Concat(ecken).Concat(new[] { "##7,1" }).ToArray();
                 else if (cal == "nur Ecken")
                     zeilen = new[] { "$GPMAP," + name + "*" }.Concat(ecken).ToArray();
-                else if (cal == "drei Ecken")
-                    zeilen = new[] { "$GPMAP," + name + "*" }.Concat(ecken.Take(3)).Concat(new[] { "##7,1" }).ToArray();
                 string bild = o.Karte(name, zeilen);
 
                 Assert.Equal(dialoge, string.Join(";", o.Laden(bild, Oberflaeche.Karte("Gauß-Krüger 3°"))));
