@@ -841,8 +841,7 @@ namespace KooLibWin
                     }
                     deltalo = laenge - lamdaO;
                     // This keeps the difference within ±π across the antimeridian.
-                    if(deltalo > Math.PI) { deltalo -= 2 * Math.PI; }
-                    if(deltalo < -Math.PI) { deltalo += 2 * Math.PI; }
+                    Global.LaengeCheck(ref deltalo);
                     if(Math.Abs(deltalo) < 2E-10) { deltalo = 0; }
                     double delat1 = deltalo * deltalo;
                     double delat2 = delat1 * delat1;
