@@ -873,9 +873,9 @@ namespace KooLibWin
 
                 }
 
-                // More than 9 degrees (0.157 rad) from the central meridian is reported as a
-                // warning, but the result is still kept.
-                if(Math.Abs(deltalo) > 0.15707963267948966)
+                // More than 9 degrees from the central meridian is reported as a warning, but the
+                // result is still kept.
+                if(Math.Abs(deltalo) > 9 * Global.gradrad)
                 {
                     Fehler.Append(PosTyp.Transverse_Merca.ToString() + "\r\n").AppendFormat(Global.nFEn, "(Lon - Lon_o) = {0} > +- 9°", deltalo / Global.gradrad);
                 }

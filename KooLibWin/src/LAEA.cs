@@ -35,7 +35,7 @@ internal class LAEA
                 e2 = ell.e2;
                 // A spherical ellipsoid with e = 0 makes eins2e infinite, and the following logs
                 // give NaN rather than an exception.
-                e = ell.e; ;
+                e = ell.e;
                 einse2 = ell.einse2;
                 einheit = parameter[0];
                 double nullBreite = parameter[1];

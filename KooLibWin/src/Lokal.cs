@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Diagnostics.CodeAnalysis;
-using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using KooLibWin;
 using static KooLibWin.Position;

@@ -115,9 +115,8 @@ namespace KooLibWin
                     double n1 = 1d + ersetzer * sinchiO + cosasin * coschi * coseto;
                     double O1 = (cosasin * Math.Sin(eto));
                     laenge = FE + 2.0 * R * kO * O1 / n1 / einheit;
-                    double n2 = 1d + ersetzer * sinchiO + cosasin * coschi * coseto;
                     double O2 = (ersetzer * coschi - cosasin * sinchiO * coseto);
-                    breite = FN + 2.0 * R * kO * O2 / n2 / einheit;
+                    breite = FN + 2.0 * R * kO * O2 / n1 / einheit;
                 }
             }
             catch

@@ -153,7 +153,7 @@ namespace KooLibWin
                     {
                         if (suedl)
                         {
-                            if (breite > -79.5 * 0.01745329251994329500)
+                            if (breite > -79.5 * Global.gradrad)
                             {
                                 Fehler.Append(PosTyp.Polar_Stereogra.ToString() + "\r\n").Append("Breite zu Groß\r\n");
                                 throw new Exception();
@@ -161,7 +161,7 @@ namespace KooLibWin
                         }
                         else
                         {
-                            if (breite < 83.5 * 0.01745329251994329500)
+                            if (breite < 83.5 * Global.gradrad)
                             {
                                 Fehler.Append(PosTyp.Polar_Stereogra.ToString() + "\r\n").Append("Breite zu Klein\r\n");
                                 throw new Exception();

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using System.Diagnostics.CodeAnalysis;
 using System.Linq; 
 using KooLibWin;
 using static KooLibWin.Position;
@@ -196,8 +195,6 @@ namespace KooLibWin
                 
                 try
                 {
-                    Parameter = Parameter;
-
                     double[] sxy;
 
                     // The local y axis is sign-flipped before the transformation. ParaRech uses
