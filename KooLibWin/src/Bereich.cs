@@ -15,7 +15,7 @@ namespace KooLibWin
         public static string[] PositionNames(double laenge, double breite)
         {
             string[] namen = Position.GetNames();
-            List<String> native = new List<String>();
+            List<String> gelistet = new List<String>();
 
             for (int i = 0; i < namen.Length; i++)
             {
@@ -43,9 +43,9 @@ namespace KooLibWin
                         bereich[0] = +(float)(Math.PI / 2);
                 }
                 if (bereich[3] <= l && bereich[1] >= l && bereich[2] <= breite && bereich[0] >= breite)
-                    native.Add(namen[i]);
+                    gelistet.Add(namen[i]);
             }
-            return native.ToArray();
+            return gelistet.ToArray();
         }
         /// <summary>
         /// Same test as PositionNames, applied to the data's valid areas.

@@ -11,7 +11,7 @@ namespace KooLibWin
     internal class BereichCheck
     {
         float[][] ber = new float[2][];
-        string string1 = "Bereichcheck\r\nPunkt außerhalb";
+        string meldung = "Bereichcheck\r\nPunkt außerhalb";
         internal BereichCheck(datum dat, position pos)
         {
             ber[0] = dat.bereich;
@@ -39,7 +39,7 @@ namespace KooLibWin
                     ber[i][0] = +(float)(Math.PI / 2);
             }
             if (ber[i][3] > l || ber[i][1] < l || ber[i][2] > breite || ber[i][0] < breite)
-                Fehler.Append(string1 + (i == 0 ? " Datum\r\n" : " System\r\n"));
+                Fehler.Append(meldung + (i == 0 ? " Datum\r\n" : " System\r\n"));
             if (i == 1)
                 laenge = l;
             }

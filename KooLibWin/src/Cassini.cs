@@ -22,32 +22,33 @@ namespace KooLibWin
         es2 = ell.e2;
         es4 = es2 * es2;
         es6 = es4 * es2;
-        // Series in e² for the meridian arc. foo and bar are partial terms shared by c1 and c2.
-        double foo = (45d * es6) / 1024;
-        double bar = 3 * es4;
-        c0 = 1 - es2 / 4 - bar / 64 - 5 * es6 / 256;
-        c1 = 3 * es2 / 8 + bar / 32 + foo;
-        c2 = 15 * es4 / 256 + foo;
+        // Series in e² for the meridian arc. es4Glied and es6Glied are partial terms shared by c0
+        // to c2.
+        double es6Glied = (45d * es6) / 1024;
+        double es4Glied = 3 * es4;
+        c0 = 1 - es2 / 4 - es4Glied / 64 - 5 * es6 / 256;
+        c1 = 3 * es2 / 8 + es4Glied / 32 + es6Glied;
+        c2 = 15 * es4 / 256 + es6Glied;
         c3 = 35 * es6 / 3072;
-        double ziad, logi, cosi, two_r;
-        ziad = c0 * Cass_Origin_Lat;
-        logi = c1 * Math.Sin(2 * Cass_Origin_Lat);
-        cosi = c2 * Math.Sin(4 * Cass_Origin_Lat);
-        two_r = c3 * Math.Sin(6 * Cass_Origin_Lat);
+        double glied0, glied2, glied4, glied6;
+        glied0 = c0 * Cass_Origin_Lat;
+        glied2 = c1 * Math.Sin(2 * Cass_Origin_Lat);
+        glied4 = c2 * Math.Sin(4 * Cass_Origin_Lat);
+        glied6 = c3 * Math.Sin(6 * Cass_Origin_Lat);
         // M0 is the meridian arc from the equator to the origin latitude. The forward step
         // subtracts it, the inverse step adds it back.
-        M0 = Cass_a * (ziad - logi + cosi - two_r);
+        M0 = Cass_a * (glied0 - glied2 + glied4 - glied6);
         One_Minus_es2 = 1 - es2;
-        double xfoo = Math.Sqrt(One_Minus_es2);
-        // bazf is e1 = (1-√(1-e²))/(1+√(1-e²)), used by the footpoint-latitude series a0 to a3.
-        double bazf = (1 - xfoo) / (1 + xfoo);
-        double bxxg = bazf * bazf;
-        double bxxh = bxxg * bazf;
-        double bxxi = bxxh * bazf;
-        a0 = 3 * bazf / 2 - 27 * bxxh / 32;
-        a1 = 21 * bxxg / 16 - 55 * bxxi / 32;
-        a2 = 151 * bxxh / 96;
-        a3 = 1097 * bxxi / 512;
+        double Sqrt_One_Minus_es2 = Math.Sqrt(One_Minus_es2);
+        // e1 = (1-√(1-e²))/(1+√(1-e²)), used by the footpoint-latitude series a0 to a3.
+        double e1 = (1 - Sqrt_One_Minus_es2) / (1 + Sqrt_One_Minus_es2);
+        double e1_2 = e1 * e1;
+        double e1_3 = e1_2 * e1;
+        double e1_4 = e1_3 * e1;
+        a0 = 3 * e1 / 2 - 27 * e1_3 / 32;
+        a1 = 21 * e1_2 / 16 - 55 * e1_4 / 32;
+        a2 = 151 * e1_3 / 96;
+        a3 = 1097 * e1_4 / 512;
       }
       catch { fehler = true; }
     }
@@ -89,21 +90,21 @@ namespace KooLibWin
         #region *************************Rueckwaerts_Rechnung*************************
         double cD, mu, x;
         double fi1;
-        double u,r46;
-        double rVal, expo;
-        double s6;
-        double X,oned_sqrt_es,I4_3;
+        double glied2,glied4;
+        double M1, glied6;
+        double glied8;
+        double X,rho,Eins_3tsqu;
         double tanfi1,tsqu;
         double dsqu, dpow3,dpow4,dpow5;
         cD = (breite - Cass_False_Northing)*einheit;
         x = (laenge - Cass_False_Easting)*einheit;
-        rVal = M0 + cD;
-        mu = rVal / (Cass_a * c0);
-        u = a0 * Math.Sin(2 * mu);
-        r46 = a1 * Math.Sin(4 * mu);
-        expo = a2 * Math.Sin(6 * mu);
-        s6 = a3 * Math.Sin(8 * mu);
-        fi1 = mu + u + r46 + expo + s6;
+        M1 = M0 + cD;
+        mu = M1 / (Cass_a * c0);
+        glied2 = a0 * Math.Sin(2 * mu);
+        glied4 = a1 * Math.Sin(4 * mu);
+        glied6 = a2 * Math.Sin(6 * mu);
+        glied8 = a3 * Math.Sin(8 * mu);
+        fi1 = mu + glied2 + glied4 + glied6 + glied8;
         // Within about 1e-6 rad of a pole the series divides by cos ≈ 0. The pole is returned with
         // the origin longitude instead.
         if (Math.PI / 2 + 0.1e-5 > fi1 && fi1 > Math.PI / 2 - 0.1e-5)
@@ -123,20 +124,20 @@ namespace KooLibWin
           cosphi1 = Math.Cos(fi1);
           tanfi1 = siphi1 / cosphi1;
           tsqu = tanfi1 * tanfi1;
-          double gefoo = Math.Sqrt(1 - es2 * (siphi1 * siphi1));
-          oned_sqrt_es = Cass_a / gefoo;
-          double geU = oned_sqrt_es * One_Minus_es2 / (gefoo * gefoo);
-          X = x / oned_sqrt_es;
+          double rho2 = Math.Sqrt(1 - es2 * (siphi1 * siphi1));
+          rho = Cass_a / rho2;
+          double R1 = rho * One_Minus_es2 / (rho2 * rho2);
+          X = x / rho;
           dsqu = X * X;
           dpow3 = dsqu * X;
           dpow4 = dpow3 * X;
           dpow5 = dpow4 * X;
-          I4_3 = (1 + 3 * tsqu);
+          Eins_3tsqu = (1 + 3 * tsqu);
           // Series terms come from the footpoint latitude fi1 and are only valid close to the
           // central meridian.
-          breite = fi1 - oned_sqrt_es * tanfi1 / geU * (dsqu / 2 - I4_3 * dpow4 / 24);
+          breite = fi1 - rho * tanfi1 / R1 * (dsqu / 2 - Eins_3tsqu * dpow4 / 24);
           Global.BreiteCheck(ref breite);
-          laenge = Cass_Origin_Long + (X - (tsqu * dpow3) / 3 + I4_3 * tsqu * dpow5 / 15) / cosphi1;
+          laenge = Cass_Origin_Long + (X - (tsqu * dpow3) / 3 + Eins_3tsqu * tsqu * dpow5 / 15) / cosphi1;
           Global.LaengeCheck(ref laenge);
           // lamdif is set only here on the inverse path. At the poles it stays 0 and no distance
           // warning is issued.
@@ -147,9 +148,9 @@ namespace KooLibWin
         else
         {
         #region *************************Vorwaerts_Rechnung*************************
-        double sinphi, cosphi, tanphi, d, dy2, ad2, lambp2p2, lambp3, lambp4, lambp5, P22, rho2, geCl2, lamb2;
-        double M, rr46;
-        double verhaeltnink, U;
+        double sinphi, cosphi, tanphi, glied0, glied2, glied4, A2, A3, A4, A5, C, rho2, tsqu, A;
+        double M, glied6;
+        double ost, nordGlied;
         cosphi = Math.Cos(breite);
         sinphi = Math.Sin(breite);
         tanphi = sinphi/cosphi;
@@ -160,26 +161,26 @@ namespace KooLibWin
         rho2 = Math.Sqrt(1d - es2 * sinphi * sinphi);
         double rho = Cass_a / rho2;
 
-        geCl2 = tanphi * tanphi;
+        tsqu = tanphi * tanphi;
         //Short Hands
-        lamb2=lamdif * cosphi;
-        lambp2p2 = lamb2 * lamb2;
-        lambp3 = lamb2 * lambp2p2;
-        lambp4 = lamb2 * lambp3;
-        lambp5 = lamb2 * lambp4;
-        P22 = es2 * cosphi * cosphi / One_Minus_es2;
+        A=lamdif * cosphi;
+        A2 = A * A;
+        A3 = A * A2;
+        A4 = A * A3;
+        A5 = A * A4;
+        C = es2 * cosphi * cosphi / One_Minus_es2;
         // Easting series in A = Δλ·cosφ up to the fifth power. It loses accuracy far from the
         // central meridian.
-        verhaeltnink = rho * (lamb2 - geCl2 * lambp3 / 6 - (8 - geCl2 + 8 * P22) * (geCl2 * lambp5 / 120));
-        laenge = (verhaeltnink / einheit) + Cass_False_Easting;
+        ost = rho * (A - tsqu * A3 / 6 - (8 - tsqu + 8 * C) * (tsqu * A5 / 120));
+        laenge = (ost / einheit) + Cass_False_Easting;
 
-        d = c0 * breite;
-        dy2 = c1 * Math.Sin(2 * breite);
-        ad2 = c2 * Math.Sin(4 * breite);
-        rr46 = c3 * Math.Sin(6 * breite);
-        M = Cass_a * (d - dy2 + ad2 - rr46);
-        U = rho * tanphi * ((lambp2p2 / 2) + (5 - geCl2 + 6 * P22) * lambp4 / 24);
-        breite = ((M - M0 + U) / einheit) + Cass_False_Northing;
+        glied0 = c0 * breite;
+        glied2 = c1 * Math.Sin(2 * breite);
+        glied4 = c2 * Math.Sin(4 * breite);
+        glied6 = c3 * Math.Sin(6 * breite);
+        M = Cass_a * (glied0 - glied2 + glied4 - glied6);
+        nordGlied = rho * tanphi * ((A2 / 2) + (5 - tsqu + 6 * C) * A4 / 24);
+        breite = ((M - M0 + nordGlied) / einheit) + Cass_False_Northing;
         #endregion
       }
         // More than 4° from the central meridian adds a warning but keeps the result. For example,

@@ -990,9 +990,9 @@ namespace KooLibWin
                     throw new Exception();
                 }
 
-                using (FileStream stream1 = new FileStream(datei, FileMode.Append, FileAccess.Write))
+                using (FileStream strom = new FileStream(datei, FileMode.Append, FileAccess.Write))
                 {
-                    BinaryWriter bin = new BinaryWriter(stream1);
+                    BinaryWriter bin = new BinaryWriter(strom);
 
                     bin.Write(false);    //  gelöscht?
                     bin.Write(name);
@@ -1003,7 +1003,7 @@ namespace KooLibWin
                     // 24 = Typ 4 + Datum 4 + four floats 16. Each parameter adds 8 bytes. The
                     // string sizes are added in the loop below.
                     int end = 24 + 8 * posit.Parameter.Length;    //   Länge der Teildaten in Bytes
-                    long pos = stream1.Position;
+                    long pos = strom.Position;
                     // Each string is written once only to measure its encoded size, including the
                     // length prefix. The position is then reset, so the real write later
                     // overwrites these bytes. Example: two strings of 3 ASCII characters and two
@@ -1012,8 +1012,8 @@ namespace KooLibWin
                     for (int i = 0; i < 4; i++)
                     {
                         bin.Write(posit.Bezeichnungen[i]);
-                        end += (int)(stream1.Position - pos);
-                        stream1.Position = pos;
+                        end += (int)(strom.Position - pos);
+                        strom.Position = pos;
                     }
 
                     // The length must be written before the data it measures, which is why the
