@@ -199,8 +199,8 @@ namespace KartKal
 			picbox3orig = pictureBox3.Width;
 			// Scale from the main view to the overview; it is replaced after an image loads, once
 			// the image's longer side is known.
-			fakPic3 = (double)(long)pictureBox3.Width / (double)(long)pictureBox1.Width;
-			recPic3Pic1 = new Rectangle(0, 0, (int)((double)(long)pictureBox1.Width * fakPic3), (int)((double)(long)pictureBox1.Height * fakPic3));
+			fakPic3 = (double)pictureBox3.Width / pictureBox1.Width;
+			recPic3Pic1 = new Rectangle(0, 0, (int)(pictureBox1.Width * fakPic3), (int)(pictureBox1.Height * fakPic3));
 			anzpos = KooLibWin.Position.Get(0);
 			anzpos.Datum = 0;
 			kartpos = KooLibWin.Position.Get(0);
@@ -458,7 +458,7 @@ namespace KartKal
 					}
 					if (!string.IsNullOrEmpty(tmpTR[1]) && !string.IsNullOrEmpty(tmpTR[2]) && transkart.Add(new double[2]
 					{
-						(long)bildsize.Width - 1L,
+						bildsize.Width - 1,
 						0.0
 					}, tmpTR, tmpPosKt))
 					{
@@ -467,15 +467,15 @@ namespace KartKal
 					if (!string.IsNullOrEmpty(tmpBL[1]) && !string.IsNullOrEmpty(tmpBL[2]) && transkart.Add(new double[2]
 					{
 						0.0,
-						(long)bildsize.Height - 1L
+						bildsize.Height - 1
 					}, tmpBL, tmpPosKt))
 					{
 						transkart.aktiv[transkart.count - 1] = b1;
 					}
 					if (!string.IsNullOrEmpty(tmpBR[1]) && !string.IsNullOrEmpty(tmpBR[2]) && transkart.Add(new double[2]
 					{
-						(long)bildsize.Width - 1L,
-						(long)bildsize.Height - 1L
+						bildsize.Width - 1,
+						bildsize.Height - 1
 					}, tmpBR, tmpPosKt))
 					{
 						transkart.aktiv[transkart.count - 1] = b1;
@@ -509,7 +509,7 @@ namespace KartKal
 					{
 						transkart.Add(new double[2]
 						{
-							(long)bildsize.Width - 1L,
+							bildsize.Width - 1,
 							0.0
 						}, tmpTR, tmpPosKt);
 					}
@@ -518,15 +518,15 @@ namespace KartKal
 						transkart.Add(new double[2]
 						{
 							0.0,
-							(long)bildsize.Height - 1L
+							bildsize.Height - 1
 						}, tmpBL, tmpPosKt);
 					}
 					if (!string.IsNullOrEmpty(tmpBR[1]) && !string.IsNullOrEmpty(tmpBR[2]))
 					{
 						transkart.Add(new double[2]
 						{
-							(long)bildsize.Width - 1L,
-							(long)bildsize.Height - 1L
+							bildsize.Width - 1,
+							bildsize.Height - 1
 						}, tmpBR, tmpPosKt);
 					}
 					labelStat.Text = "Passpunkte: " + transkart.aktcount;
@@ -559,13 +559,13 @@ namespace KartKal
 			{
 				formwidth = picbox3orig;
 				formheight = bildsize.Width * formwidth / bildsize.Height;
-				fakPic3 = (double)picbox3orig / (double)bildsize.Height;
+				fakPic3 = (double)picbox3orig / bildsize.Height;
 			}
 			else
 			{
 				formheight = picbox3orig;
 				formwidth = bildsize.Height * formheight / bildsize.Width;
-				fakPic3 = (double)picbox3orig / (double)bildsize.Width;
+				fakPic3 = (double)picbox3orig / bildsize.Width;
 			}
 			pictureBox3.Width = formheight;
 			pictureBox3.Height = formwidth;
@@ -577,7 +577,7 @@ namespace KartKal
 			pictureBox3.Image = pic3bild;
 			// The frame size is recomputed because both fakPic3 and pictureBox1's size may have
 			// changed during loading.
-			recPic3Pic1 = new Rectangle(0, 0, (int)((double)(long)pictureBox1.Width * fakPic3), (int)((double)(long)pictureBox1.Height * fakPic3));
+			recPic3Pic1 = new Rectangle(0, 0, (int)(pictureBox1.Width * fakPic3), (int)(pictureBox1.Height * fakPic3));
 			pic1bildSet();
 			pic2bildSet();
 			RefreshPkt(0);
@@ -599,7 +599,7 @@ namespace KartKal
 				{
 					// Control points are marked by 20-pixel circles centred on their image
 					// position, shifted by the current scroll offset.
-					g.DrawEllipse(p, (int)(pl[0] - (double)pic1srcrec.X) - 10, (int)(pl[1] - (double)pic1srcrec.Y) - 10, 20, 20);
+					g.DrawEllipse(p, (int)(pl[0] - pic1srcrec.X) - 10, (int)(pl[1] - pic1srcrec.Y) - 10, 20, 20);
 				}
 			}
 			pictureBox1.Image = pic1bild;
@@ -607,8 +607,8 @@ namespace KartKal
 			g.DrawImage(pic3origbild, 0, 0);
 			p.Width = 1f;
 			// The overview frame marks the area the main view shows, at the overview scale.
-			recPic3Pic1.X = (int)((double)(long)pic1srcrec.X * fakPic3);
-			recPic3Pic1.Y = (int)((double)(long)pic1srcrec.Y * fakPic3);
+			recPic3Pic1.X = (int)(pic1srcrec.X * fakPic3);
+			recPic3Pic1.Y = (int)(pic1srcrec.Y * fakPic3);
 			g.DrawRectangle(p, recPic3Pic1);
 			if (transkart.count > 0)
 			{
@@ -640,7 +640,7 @@ namespace KartKal
 				// Image position to magnifier position: subtract the window corner and multiply by
 				// 10. The -5 centres the 10-pixel circle. Example: point x = 105.3 with window X =
 				// 100 gives (5.3*10)-5 = 48.
-				g.DrawEllipse(p1, (int)((transpkt[0] - (double)pic2srcrec.X) * 10.0) - 5, (int)((transpkt[1] - (double)pic2srcrec.Y) * 10.0) - 5, 10, 10);
+				g.DrawEllipse(p1, (int)((transpkt[0] - pic2srcrec.X) * 10.0) - 5, (int)((transpkt[1] - pic2srcrec.Y) * 10.0) - 5, 10, 10);
 			}
 			if (transkart.count > 0)
 			{
@@ -648,7 +648,7 @@ namespace KartKal
 				List<double[]> xy = transkart.xy;
 				foreach (double[] pl in xy)
 				{
-					g.DrawEllipse(p1, (int)((pl[0] - (double)pic2srcrec.X) * 10.0 - 5.0), (int)((pl[1] - (double)pic2srcrec.Y) * 10.0 - 5.0), 10, 10);
+					g.DrawEllipse(p1, (int)((pl[0] - pic2srcrec.X) * 10.0 - 5.0), (int)((pl[1] - pic2srcrec.Y) * 10.0 - 5.0), 10, 10);
 				}
 			}
 			pictureBox2.Image = pic2bild;
@@ -732,8 +732,8 @@ namespace KartKal
 				pic1srcrec = new Rectangle(pic1srcrec.X, pic1srcrec.Y, pictureBox1.Width, pictureBox1.Height);
 				pic1dstrec = new Rectangle(0, 0, pictureBox1.Width, pictureBox1.Height);
 				pic1bild = new Bitmap(pictureBox1.Width, pictureBox1.Height);
-				recPic3Pic1.Width = (int)((double)(long)pictureBox1.Width * fakPic3);
-				recPic3Pic1.Height = (int)((double)(long)pictureBox1.Height * fakPic3);
+				recPic3Pic1.Width = (int)(pictureBox1.Width * fakPic3);
+				recPic3Pic1.Height = (int)(pictureBox1.Height * fakPic3);
 				pic1bildSet();
 			}
 		}
@@ -742,13 +742,13 @@ namespace KartKal
 		{
 			// Magnifier pixels are divided by 10 to get image pixels. The label rounds, while the
 			// transformation uses the fractional value.
-			labelBildKoo.Text = (pic2srcrec.X + (int)Math.Round((double)e.X / 10.0)).ToString("X = 00000") + " " + (pic2srcrec.Y + (int)Math.Round((double)e.Y / 10.0)).ToString("Y = 00000");
+			labelBildKoo.Text = (pic2srcrec.X + (int)Math.Round(e.X / 10.0)).ToString("X = 00000") + " " + (pic2srcrec.Y + (int)Math.Round(e.Y / 10.0)).ToString("Y = 00000");
 			if (kartok)
 			{
 				string[] pt = transkart.Rech(new double[2]
 				{
-					(double)pic2srcrec.X + (double)e.X / 10.0,
-					(double)pic2srcrec.Y + (double)e.Y / 10.0
+					pic2srcrec.X + e.X / 10.0,
+					pic2srcrec.Y + e.Y / 10.0
 				}, anzpos);
 				if (anzpos.Typ == KooLibWin.PosTyp.KartGeoz)
 				{
@@ -777,9 +777,9 @@ namespace KartKal
 				{
 					anzpos.Datum = KooLibWin.Datum.Get(comboBoxDat.SelectedItem.ToString()).ID;
 				}
-				// Type flag 8 adds a first input (zone, or the system's own label). Flag 0x10
-				// makes the whole coordinate a single string in box 1.
-				if (((uint)anzpos.Typ & 8u) == 8)
+				// The Zone flag adds a first input (zone, or the system's own label). no_Pos makes
+				// the whole coordinate a single string in box 1.
+				if ((anzpos.Typ & KooLibWin.PosTyp.Zone) == KooLibWin.PosTyp.Zone)
 				{
 					if (anzpos.Bezeichnungen[0] == "")
 					{
@@ -803,7 +803,7 @@ namespace KartKal
 				// For a system with its own datum, the datum list only shows that datum.
 				comboBoxDat.SelectedIndex = datums.IndexOf(anzpos.Datum);
 			}
-			if (((uint)anzpos.Typ & 8u) == 8)
+			if ((anzpos.Typ & KooLibWin.PosTyp.Zone) == KooLibWin.PosTyp.Zone)
 			{
 				if (anzpos.Bezeichnungen[0] == "")
 				{
@@ -820,7 +820,7 @@ namespace KartKal
 				labelKoo1.Text = "";
 				textBoxKoo1.Visible = false;
 			}
-			if (((uint)anzpos.Typ & 0x10u) == 16)
+			if ((anzpos.Typ & KooLibWin.PosTyp.no_Pos) == KooLibWin.PosTyp.no_Pos)
 			{
 				if (anzpos.Bezeichnungen[0] == "")
 				{
@@ -886,11 +886,11 @@ namespace KartKal
 			{
 				// The selected point keeps tenth-of-pixel precision from the 10x magnifier.
 				// Example: window X = 100 and e.X = 57 give 105.7.
-				labelBildKooSel.Text = "X = " + KooLibWin.Global.ToString((double)pic2srcrec.X + (double)e.X / 10.0, 1, 5, true) + " Y = " + KooLibWin.Global.ToString((double)pic2srcrec.Y + (double)e.Y / 10.0, 1, 5, true);
+				labelBildKooSel.Text = "X = " + KooLibWin.Global.ToString(pic2srcrec.X + e.X / 10.0, 1, 5, true) + " Y = " + KooLibWin.Global.ToString(pic2srcrec.Y + e.Y / 10.0, 1, 5, true);
 				transpkt = new double[2]
 				{
-					(double)pic2srcrec.X + (double)e.X / 10.0,
-					(double)pic2srcrec.Y + (double)e.Y / 10.0
+					pic2srcrec.X + e.X / 10.0,
+					pic2srcrec.Y + e.Y / 10.0
 				};
 				labelVerbesserung.Text = "";
 				buttonSpeich.Enabled = true;
@@ -1088,7 +1088,7 @@ namespace KartKal
 				{
 					pic2srcrec.Y = bildsize.Height - 21;
 				}
-				pic1srcrec.X = (int)(transkart.xy[index][0] - (double)pic1srcrec.Width / 2.0);
+				pic1srcrec.X = (int)(transkart.xy[index][0] - pic1srcrec.Width / 2.0);
 				if (pic1srcrec.X < 0)
 				{
 					pic1srcrec.X = 0;
@@ -1097,7 +1097,7 @@ namespace KartKal
 				{
 					pic1srcrec.X = bildsize.Width - pic1srcrec.Width - 1;
 				}
-				pic1srcrec.Y = (int)(transkart.xy[index][1] - (double)pic1srcrec.Height / 2.0);
+				pic1srcrec.Y = (int)(transkart.xy[index][1] - pic1srcrec.Height / 2.0);
 				if (pic1srcrec.Y < 0)
 				{
 					pic1srcrec.Y = 0;
@@ -1130,7 +1130,7 @@ namespace KartKal
 			// A click centres the main view on the clicked spot. The half-frame offset in overview
 			// pixels is divided by fakPic3 to get image pixels. Example: e.X = 60, frame width 50,
 			// fakPic3 = 0.1 gives X = 350.
-			Point pt = new Point((int)(((double)e.X - (double)(recPic3Pic1.Width / 2)) / fakPic3), (int)(((double)e.Y - (double)(recPic3Pic1.Height / 2)) / fakPic3));
+			Point pt = new Point((int)((e.X - recPic3Pic1.Width / 2) / fakPic3), (int)((e.Y - recPic3Pic1.Height / 2) / fakPic3));
 			if (pt.X >= 0)
 			{
 				pic1srcrec.X = pt.X;
