@@ -207,20 +207,20 @@ namespace KartKal
 			kartpos.Datum = 0;
 			comboBoxSys.BeginUpdate();
 			string[] names = KooLibWin.Position.GetNames();
-			foreach (string id in names)
+			foreach (string name in names)
 			{
-				KooLibWin.position p = KooLibWin.Position.Get(id);
-				systeme.Add(p.ID);
-				comboBoxSys.Items.Add(id);
+				KooLibWin.position pos = KooLibWin.Position.Get(name);
+				systeme.Add(pos.ID);
+				comboBoxSys.Items.Add(name);
 			}
 			comboBoxSys.EndUpdate();
 			comboBoxDat.BeginUpdate();
 			names = KooLibWin.Datum.GetNames();
-			foreach (string id2 in names)
+			foreach (string name in names)
 			{
-				KooLibWin.datum p2 = KooLibWin.Datum.Get(id2);
-				datums.Add(p2.ID);
-				comboBoxDat.Items.Add(id2);
+				KooLibWin.datum dat = KooLibWin.Datum.Get(name);
+				datums.Add(dat.ID);
+				comboBoxDat.Items.Add(name);
 			}
 			comboBoxDat.EndUpdate();
 			comboBoxSys.SelectedIndex = 0;
@@ -346,54 +346,52 @@ namespace KartKal
 				{
 					while (sr.Peek() != -1)
 					{
-						string zeile2 = sr.ReadLine();
+						string zeile = sr.ReadLine();
 						// Dropping the first character turns "$GPMTL,..." into "GPMTL,..." and
 						// "##id,datum" into "#id,datum". This is why only the header's first field
 						// still starts with '#', while a point line "#x,y,..." splits into plain
 						// numbers.
-						string v = zeile2.Substring(1);
-						char[] separator = new char[1] { ',' };
-						string[] splits2 = v.Split(separator);
-						if (!zeile2.StartsWith("#"))
+						string[] splits = zeile.Substring(1).Split(',');
+						if (!zeile.StartsWith("#"))
 						{
-							if (zeile2.StartsWith("$GPMTL"))
+							if (zeile.StartsWith("$GPMTL"))
 							{
 								// Corner line layout is tag, count, longitude, latitude,
 								// neighbour. The values go into slots 1 and 2 of a coordinate
 								// array so that latitude ends up in slot 1 and longitude in slot
 								// 2.
-								oben = splits2[4];
-								tmpTL[2] = splits2[2];
-								tmpTL[1] = splits2[3];
+								oben = splits[4];
+								tmpTL[2] = splits[2];
+								tmpTL[1] = splits[3];
 							}
-							else if (zeile2.StartsWith("$GPMTR"))
+							else if (zeile.StartsWith("$GPMTR"))
 							{
-								rechts = splits2[4];
-								tmpTR[2] = splits2[2];
-								tmpTR[1] = splits2[3];
+								rechts = splits[4];
+								tmpTR[2] = splits[2];
+								tmpTR[1] = splits[3];
 							}
-							else if (zeile2.StartsWith("$GPMBR"))
+							else if (zeile.StartsWith("$GPMBR"))
 							{
-								unten = splits2[4];
-								tmpBR[2] = splits2[2];
-								tmpBR[1] = splits2[3];
+								unten = splits[4];
+								tmpBR[2] = splits[2];
+								tmpBR[1] = splits[3];
 							}
-							else if (zeile2.StartsWith("$GPMBL"))
+							else if (zeile.StartsWith("$GPMBL"))
 							{
-								links = splits2[4];
-								tmpBL[2] = splits2[2];
-								tmpBL[1] = splits2[3];
+								links = splits[4];
+								tmpBL[2] = splits[2];
+								tmpBL[1] = splits[3];
 							}
 						}
-						else if (splits2[0].StartsWith("#"))
+						else if (splits[0].StartsWith("#"))
 						{
 							// The header gives the map system ID and datum. Point lines count only
 							// once calok is set, so they must come after the header. A bad header
 							// stops reading and leads to the dialog below.
 							try
 							{
-								kartpos = KooLibWin.Position.Get(int.Parse(splits2[0].Substring(1)));
-								kartpos.Datum = int.Parse(splits2[1]);
+								kartpos = KooLibWin.Position.Get(int.Parse(splits[0].Substring(1)));
+								kartpos.Datum = int.Parse(splits[1]);
 								transkart = new KooLibWin.Trans.Kart(kartpos);
 								calok = true;
 							}
@@ -408,34 +406,34 @@ namespace KartKal
 							// Four fields are x, y and two coordinates in the map's own system.
 							// Eight fields also carry the system ID and datum the point was
 							// entered in.
-							if (splits2.Length == 4)
+							if (splits.Length == 4)
 							{
 								transkart.Add(new double[2]
 								{
-									KooLibWin.Global.Parse(splits2[0]),
-									KooLibWin.Global.Parse(splits2[1])
+									KooLibWin.Global.Parse(splits[0]),
+									KooLibWin.Global.Parse(splits[1])
 								}, new string[4]
 								{
 									"",
-									splits2[2],
-									splits2[3],
+									splits[2],
+									splits[3],
 									"0"
 								}, kartpos);
 							}
-							else if (splits2.Length == 8)
+							else if (splits.Length == 8)
 							{
-								KooLibWin.position tmpPKt = KooLibWin.Position.Get(int.Parse(splits2[6]));
-								tmpPKt.Datum = int.Parse(splits2[7]);
+								KooLibWin.position tmpPKt = KooLibWin.Position.Get(int.Parse(splits[6]));
+								tmpPKt.Datum = int.Parse(splits[7]);
 								transkart.Add(new double[2]
 								{
-									KooLibWin.Global.Parse(splits2[0]),
-									KooLibWin.Global.Parse(splits2[1])
+									KooLibWin.Global.Parse(splits[0]),
+									KooLibWin.Global.Parse(splits[1])
 								}, new string[4]
 								{
-									splits2[2],
-									splits2[3],
-									splits2[4],
-									splits2[5]
+									splits[2],
+									splits[3],
+									splits[4],
+									splits[5]
 								}, tmpPKt);
 							}
 						}
@@ -449,12 +447,12 @@ namespace KartKal
 					// The corner records become extra points at the image corners. They are active
 					// only when the file has fewer than 2 real control points, so with enough real
 					// points they do not influence the fit.
-					bool b1 = transkart.count < 2;
+					bool eckenAktiv = transkart.count < 2;
 					comboBoxSys.SelectedIndex = systeme.IndexOf(kartpos.ID);
 					comboBoxDat.SelectedIndex = datums.IndexOf(kartpos.Datum);
 					if (!string.IsNullOrEmpty(tmpTL[1]) && !string.IsNullOrEmpty(tmpTL[2]) && transkart.Add(new double[2], tmpTL, tmpPosKt))
 					{
-						transkart.aktiv[transkart.count - 1] = b1;
+						transkart.aktiv[transkart.count - 1] = eckenAktiv;
 					}
 					if (!string.IsNullOrEmpty(tmpTR[1]) && !string.IsNullOrEmpty(tmpTR[2]) && transkart.Add(new double[2]
 					{
@@ -462,7 +460,7 @@ namespace KartKal
 						0.0
 					}, tmpTR, tmpPosKt))
 					{
-						transkart.aktiv[transkart.count - 1] = b1;
+						transkart.aktiv[transkart.count - 1] = eckenAktiv;
 					}
 					if (!string.IsNullOrEmpty(tmpBL[1]) && !string.IsNullOrEmpty(tmpBL[2]) && transkart.Add(new double[2]
 					{
@@ -470,7 +468,7 @@ namespace KartKal
 						bildsize.Height - 1
 					}, tmpBL, tmpPosKt))
 					{
-						transkart.aktiv[transkart.count - 1] = b1;
+						transkart.aktiv[transkart.count - 1] = eckenAktiv;
 					}
 					if (!string.IsNullOrEmpty(tmpBR[1]) && !string.IsNullOrEmpty(tmpBR[2]) && transkart.Add(new double[2]
 					{
@@ -478,7 +476,7 @@ namespace KartKal
 						bildsize.Height - 1
 					}, tmpBR, tmpPosKt))
 					{
-						transkart.aktiv[transkart.count - 1] = b1;
+						transkart.aktiv[transkart.count - 1] = eckenAktiv;
 					}
 					// The parameters are computed again so that the corner points just added are
 					// part of the result.
@@ -594,8 +592,7 @@ namespace KartKal
 			Pen p = new Pen(Color.Red, 4f);
 			if (transkart.count > 0)
 			{
-				List<double[]> xy = transkart.xy;
-				foreach (double[] pl in xy)
+				foreach (double[] pl in transkart.xy)
 				{
 					// Control points are marked by 20-pixel circles centred on their image
 					// position, shifted by the current scroll offset.
@@ -612,10 +609,9 @@ namespace KartKal
 			g.DrawRectangle(p, recPic3Pic1);
 			if (transkart.count > 0)
 			{
-				List<double[]> xy = transkart.xy;
-				foreach (double[] pl2 in xy)
+				foreach (double[] pl in transkart.xy)
 				{
-					g.FillEllipse(Brushes.Red, (int)(pl2[0] * fakPic3) - 4, (int)(pl2[1] * fakPic3) - 4, 8, 8);
+					g.FillEllipse(Brushes.Red, (int)(pl[0] * fakPic3) - 4, (int)(pl[1] * fakPic3) - 4, 8, 8);
 				}
 			}
 			pictureBox3.Image = pic3bild;
@@ -645,8 +641,7 @@ namespace KartKal
 			if (transkart.count > 0)
 			{
 				p1.Color = Color.Red;
-				List<double[]> xy = transkart.xy;
-				foreach (double[] pl in xy)
+				foreach (double[] pl in transkart.xy)
 				{
 					g.DrawEllipse(p1, (int)((pl[0] - pic2srcrec.X) * 10.0 - 5.0), (int)((pl[1] - pic2srcrec.Y) * 10.0 - 5.0), 10, 10);
 				}
@@ -1242,11 +1237,11 @@ namespace KartKal
 				{
 					calDat tmpcal = default(calDat);
 					tmpcal.daten = new List<string>();
-					bool bilddateidgef = false;
-					bool tload = false;
-					bool tlord = false;
-					bool tbrok = false;
-					bool tblord = false;
+					bool bilddateigef = false;
+					bool tlok = false;
+					bool trok = false;
+					bool brok = false;
+					bool blok = false;
 					using (StreamReader sr = File.OpenText(name))
 					{
 						while (sr.Peek() != -1)
@@ -1263,7 +1258,7 @@ namespace KartKal
 							if (splits[0].StartsWith("$GPMAP"))
 							{
 								tmpcal.bilddatei = Path.Combine(Path.GetDirectoryName(name), splits[1].TrimEnd('*'));
-								bilddateidgef = true;
+								bilddateigef = true;
 							}
 							else if (splits.Length == 5)
 							{
@@ -1281,7 +1276,7 @@ namespace KartKal
 										maxbreite = tmpcal.TL.breite;
 									}
 									tmpcal.Top = "";
-									tload = true;
+									tlok = true;
 								}
 								if (splits[0].StartsWith("$GPMTR"))
 								{
@@ -1297,7 +1292,7 @@ namespace KartKal
 										maxbreite = tmpcal.TR.breite;
 									}
 									tmpcal.Right = "";
-									tlord = true;
+									trok = true;
 								}
 								if (splits[0].StartsWith("$GPMBL"))
 								{
@@ -1313,7 +1308,7 @@ namespace KartKal
 										minbreite = tmpcal.BL.breite;
 									}
 									tmpcal.Left = "";
-									tblord = true;
+									blok = true;
 								}
 								if (splits[0].StartsWith("$GPMBR"))
 								{
@@ -1329,14 +1324,14 @@ namespace KartKal
 										minbreite = tmpcal.BR.breite;
 									}
 									tmpcal.Bottom = "";
-									tbrok = true;
+									brok = true;
 								}
 							}
 						}
 					}
 					// Sheets without an image line or all four corners are skipped and their files
 					// are left as they are.
-					if (bilddateidgef && tload && tlord && tblord && tbrok)
+					if (bilddateigef && tlok && trok && blok && brok)
 					{
 						kartList.Add(tmpcal);
 					}
@@ -1394,29 +1389,29 @@ namespace KartKal
 					ctrbreite = (kartList[i].TL.breite + kartList[i].BL.breite) / 2.0;
 					tmpindex = -1;
 					mindist = double.MaxValue;
-					for (int l = 0; l < kartList.Count; l++)
+					for (int k = 0; k < kartList.Count; k++)
 					{
-						if (i == l || !(kartList[l].Right == "") || !(kartList[l].TR.breite > ctrbreite) || !(kartList[l].TL.länge < kartList[i].TL.länge) || !(kartList[l].TR.länge < kartList[i].TR.länge) || !(kartList[l].BR.breite < ctrbreite))
+						if (i == k || !(kartList[k].Right == "") || !(kartList[k].TR.breite > ctrbreite) || !(kartList[k].TL.länge < kartList[i].TL.länge) || !(kartList[k].TR.länge < kartList[i].TR.länge) || !(kartList[k].BR.breite < ctrbreite))
 						{
 							continue;
 						}
-						double kctrlänge2 = (kartList[l].TR.länge + kartList[l].BR.länge) / 2.0;
-						double kctrbreite2 = (kartList[l].TR.breite + kartList[l].BR.breite) / 2.0;
-						double tmpdist2 = Math.Pow(ctrlänge - kctrlänge2, 2.0) + Math.Pow(ctrbreite - kctrbreite2, 2.0);
-						if (tmpdist2 < mindist)
+						double kctrlänge = (kartList[k].TR.länge + kartList[k].BR.länge) / 2.0;
+						double kctrbreite = (kartList[k].TR.breite + kartList[k].BR.breite) / 2.0;
+						double tmpdist = Math.Pow(ctrlänge - kctrlänge, 2.0) + Math.Pow(ctrbreite - kctrbreite, 2.0);
+						if (tmpdist < mindist)
 						{
-							mindist = tmpdist2;
-							tmpindex = l;
+							mindist = tmpdist;
+							tmpindex = k;
 						}
 					}
 					if (tmpindex > -1)
 					{
-						calDat value2 = kartList[tmpindex];
-						value2.Right = Path.GetFileName(kartList[i].bilddatei);
-						kartList[tmpindex] = value2;
-						value2 = kartList[i];
-						value2.Left = Path.GetFileName(kartList[tmpindex].bilddatei);
-						kartList[i] = value2;
+						calDat value = kartList[tmpindex];
+						value.Right = Path.GetFileName(kartList[i].bilddatei);
+						kartList[tmpindex] = value;
+						value = kartList[i];
+						value.Left = Path.GetFileName(kartList[tmpindex].bilddatei);
+						kartList[i] = value;
 					}
 				}
 				if (kartList[i].Top == "")
@@ -1425,31 +1420,31 @@ namespace KartKal
 					ctrbreite = (kartList[i].TL.breite + kartList[i].TR.breite) / 2.0;
 					tmpindex = -1;
 					mindist = double.MaxValue;
-					for (int m = 0; m < kartList.Count; m++)
+					for (int k = 0; k < kartList.Count; k++)
 					{
 						// A top candidate must span the centre longitude of i's top edge and lie
 						// further north at both right corners.
-						if (i == m || !(kartList[m].Bottom == "") || !(kartList[m].BR.länge > ctrlänge) || !(kartList[m].TR.breite > kartList[i].TR.breite) || !(kartList[m].BR.breite > kartList[i].BR.breite) || !(kartList[m].BL.länge < ctrlänge))
+						if (i == k || !(kartList[k].Bottom == "") || !(kartList[k].BR.länge > ctrlänge) || !(kartList[k].TR.breite > kartList[i].TR.breite) || !(kartList[k].BR.breite > kartList[i].BR.breite) || !(kartList[k].BL.länge < ctrlänge))
 						{
 							continue;
 						}
-						double kctrlänge3 = (kartList[m].BL.länge + kartList[m].BR.länge) / 2.0;
-						double kctrbreite3 = (kartList[m].BL.breite + kartList[m].BR.breite) / 2.0;
-						double tmpdist3 = Math.Pow(ctrlänge - kctrlänge3, 2.0) + Math.Pow(ctrbreite - kctrbreite3, 2.0);
-						if (tmpdist3 < mindist)
+						double kctrlänge = (kartList[k].BL.länge + kartList[k].BR.länge) / 2.0;
+						double kctrbreite = (kartList[k].BL.breite + kartList[k].BR.breite) / 2.0;
+						double tmpdist = Math.Pow(ctrlänge - kctrlänge, 2.0) + Math.Pow(ctrbreite - kctrbreite, 2.0);
+						if (tmpdist < mindist)
 						{
-							mindist = tmpdist3;
-							tmpindex = m;
+							mindist = tmpdist;
+							tmpindex = k;
 						}
 					}
 					if (tmpindex > -1)
 					{
-						calDat value3 = kartList[tmpindex];
-						value3.Bottom = Path.GetFileName(kartList[i].bilddatei);
-						kartList[tmpindex] = value3;
-						value3 = kartList[i];
-						value3.Top = Path.GetFileName(kartList[tmpindex].bilddatei);
-						kartList[i] = value3;
+						calDat value = kartList[tmpindex];
+						value.Bottom = Path.GetFileName(kartList[i].bilddatei);
+						kartList[tmpindex] = value;
+						value = kartList[i];
+						value.Top = Path.GetFileName(kartList[tmpindex].bilddatei);
+						kartList[i] = value;
 					}
 				}
 				if (kartList[i].Bottom == "")
@@ -1458,29 +1453,29 @@ namespace KartKal
 					ctrbreite = (kartList[i].BL.breite + kartList[i].BR.breite) / 2.0;
 					tmpindex = -1;
 					mindist = double.MaxValue;
-					for (int n = 0; n < kartList.Count; n++)
+					for (int k = 0; k < kartList.Count; k++)
 					{
-						if (i == n || !(kartList[n].Top == "") || !(kartList[n].TR.länge > ctrlänge) || !(kartList[n].BR.breite < kartList[i].BR.breite) || !(kartList[n].TR.breite < kartList[i].TR.breite) || !(kartList[n].TL.länge < ctrlänge))
+						if (i == k || !(kartList[k].Top == "") || !(kartList[k].TR.länge > ctrlänge) || !(kartList[k].BR.breite < kartList[i].BR.breite) || !(kartList[k].TR.breite < kartList[i].TR.breite) || !(kartList[k].TL.länge < ctrlänge))
 						{
 							continue;
 						}
-						double kctrlänge4 = (kartList[n].TL.länge + kartList[n].TR.länge) / 2.0;
-						double kctrbreite4 = (kartList[n].TL.breite + kartList[n].TR.breite) / 2.0;
-						double tmpdist4 = Math.Pow(ctrlänge - kctrlänge4, 2.0) + Math.Pow(ctrbreite - kctrbreite4, 2.0);
-						if (tmpdist4 < mindist)
+						double kctrlänge = (kartList[k].TL.länge + kartList[k].TR.länge) / 2.0;
+						double kctrbreite = (kartList[k].TL.breite + kartList[k].TR.breite) / 2.0;
+						double tmpdist = Math.Pow(ctrlänge - kctrlänge, 2.0) + Math.Pow(ctrbreite - kctrbreite, 2.0);
+						if (tmpdist < mindist)
 						{
-							mindist = tmpdist4;
-							tmpindex = n;
+							mindist = tmpdist;
+							tmpindex = k;
 						}
 					}
 					if (tmpindex > -1)
 					{
-						calDat value4 = kartList[tmpindex];
-						value4.Top = Path.GetFileName(kartList[i].bilddatei);
-						kartList[tmpindex] = value4;
-						value4 = kartList[i];
-						value4.Bottom = Path.GetFileName(kartList[tmpindex].bilddatei);
-						kartList[i] = value4;
+						calDat value = kartList[tmpindex];
+						value.Top = Path.GetFileName(kartList[i].bilddatei);
+						kartList[tmpindex] = value;
+						value = kartList[i];
+						value.Bottom = Path.GetFileName(kartList[tmpindex].bilddatei);
+						kartList[i] = value;
 					}
 				}
 			}
@@ -1623,19 +1618,19 @@ namespace KartKal
 								else if (File.Exists(bildDat = Path.Combine(folPath, kRand + ".gif")))
 								{
 									kRand = "$GPMAP," + kRand + ".gif*";
-									Size tmpSz2;
-									using (Image bild = Image.FromFile(bildDat)) tmpSz2 = bild.Size;
-									xmax = tmpSz2.Width - 1;
-									ymax = tmpSz2.Height - 1;
+									Size tmpSz;
+									using (Image bild = Image.FromFile(bildDat)) tmpSz = bild.Size;
+									xmax = tmpSz.Width - 1;
+									ymax = tmpSz.Height - 1;
 									zustand++;
 								}
 								else if (File.Exists(bildDat = Path.Combine(folPath, kRand + ".jpg")))
 								{
 									kRand = "$GPMAP," + kRand + ".jpg*";
-									Size tmpSz3;
-									using (Image bild = Image.FromFile(bildDat)) tmpSz3 = bild.Size;
-									xmax = tmpSz3.Width - 1;
-									ymax = tmpSz3.Height - 1;
+									Size tmpSz;
+									using (Image bild = Image.FromFile(bildDat)) tmpSz = bild.Size;
+									xmax = tmpSz.Width - 1;
+									ymax = tmpSz.Height - 1;
 									zustand++;
 								}
 							}
@@ -1648,10 +1643,10 @@ namespace KartKal
 							break;
 						case 2:
 						{
-							int index2 = line.IndexOf("Nord");
-							if (index2 > 0)
+							int index = line.IndexOf("Nord");
+							if (index > 0)
 							{
-								xKart = KooLibWin.Global.ToString(KooLibWin.Global.Parse(line.Substring(0, index2)), 7, 0, true);
+								xKart = KooLibWin.Global.ToString(KooLibWin.Global.Parse(line.Substring(0, index)), 7, 0, true);
 								zustand++;
 							}
 							break;
@@ -1665,7 +1660,7 @@ namespace KartKal
 								// Top-left is tied to pixel (0,0) and bottom-right to (xmax,ymax).
 								// Those two points define the transformation.
 								trKart.Add(new double[2], new string[4] { "", xKart, xTra, "0" }, phi);
-								xTra = (xKart = "");
+								xTra = xKart = "";
 								zustand++;
 							}
 							break;
@@ -1678,10 +1673,10 @@ namespace KartKal
 							break;
 						case 5:
 						{
-							int index2 = line.IndexOf("Nord");
-							if (index2 > 0)
+							int index = line.IndexOf("Nord");
+							if (index > 0)
 							{
-								xKart = KooLibWin.Global.ToString(KooLibWin.Global.Parse(line.Substring(0, index2)), 7, 0, true);
+								xKart = KooLibWin.Global.ToString(KooLibWin.Global.Parse(line.Substring(0, index)), 7, 0, true);
 								zustand++;
 							}
 							break;
@@ -1697,7 +1692,7 @@ namespace KartKal
 									xmax,
 									ymax
 								}, new string[4] { "", xKart, xTra, "0" }, phi);
-								xTra = (xKart = "");
+								xTra = xKart = "";
 								zustand++;
 							}
 							break;
