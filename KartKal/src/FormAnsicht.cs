@@ -36,10 +36,8 @@ namespace KartKal
                 scale = ((pictureBox1.Height - 2) / bdiff);
             }
 
-            foreach (var item in dats)
+            foreach (FormKartKal.calDat dat in dats)
             {
-                FormKartKal.calDat dat = item;
-
                 // Y is measured down from maxb and negated, so higher latitudes end up nearer the
                 // top of the picture box.
                 Point TL = new Point((int)((dat.TL.länge - minl) * scale), -(int)((dat.TL.breite - maxb) * scale));

@@ -82,8 +82,7 @@ namespace KartKal
                     pos.Typ!=PosTyp.KartGeoz
                     )
                 {
-                    position npos = Position.Get(s);
-                    systeme.Add(npos.ID);
+                    systeme.Add(pos.ID);
                     comboBoxKartSys.Items.Add(s);
                 }
             }
