@@ -686,7 +686,6 @@ namespace KooLibWin
                 e2 = ell.e2;
                 einse2 = ell.einse2;
                 es2 = ell.es2;
-                double eQ = e2 * e2;
                 // n = f/(2-f), written as 1/(2/f-1). ap..ep are the meridian arc coefficients.
                 double n = 1 / (2 / ell.f - 1), nn = n * n, nnn = nn * n, nnnn = nnn * n, nnnnn = nnnn * n;
                 ap = a * (1 - n + (5.0 / 4.0) * (nn - nnn) + (81.0 / 64.0) * (nnnn - nnnnn));
@@ -848,7 +847,7 @@ namespace KooLibWin
                     double delat3 = delat2 * delat1;
                     double Sin = Math.Sin(breite), Cos = Math.Cos(breite), cosq = Cos * Cos;
                     double cosqq = cosq * Cos, cosqqq = cosqq * cosq, cosqqqq = cosqqq * cosq;
-                    double tg = Sin / Cos, tgtg = tg * tg, tgtgtg = tgtg * tg;
+                    double tg = Sin / Cos, tgtg = tg * tg;
                     double tgq = tgtg * tgtg, tgqq = tgq * tgtg;
                     double b1 = es2 * cosq, b2 = b1 * b1;
                     double b3 = b2 * b1, b4 = b3 * b1;
