@@ -108,14 +108,14 @@ namespace KooLibWin
                     double eto = laenge - lambdaO;
                     Global.LaengeCheck(ref eto);
                     eto *= n;
-                    double ersetzer = (t - 1.0) / (t + 1.0);
-                    double cosasin = Math.Cos(Math.Asin(ersetzer));
-                    double coschi = Math.Cos(chiO);
+                    double sinchi = (t - 1.0) / (t + 1.0);
+                    double coschi = Math.Cos(Math.Asin(sinchi));
+                    double coschiO = Math.Cos(chiO);
                     double coseto = Math.Cos(eto);
-                    double n1 = 1d + ersetzer * sinchiO + cosasin * coschi * coseto;
-                    double O1 = (cosasin * Math.Sin(eto));
+                    double n1 = 1d + sinchi * sinchiO + coschi * coschiO * coseto;
+                    double O1 = (coschi * Math.Sin(eto));
                     laenge = FE + 2.0 * R * kO * O1 / n1 / einheit;
-                    double O2 = (ersetzer * coschi - cosasin * sinchiO * coseto);
+                    double O2 = (sinchi * coschiO - coschi * sinchiO * coseto);
                     breite = FN + 2.0 * R * kO * O2 / n1 / einheit;
                 }
             }

@@ -40,10 +40,10 @@ namespace KooLibWin
                 if (Math.Abs(Math.Abs(Polar_Origin_Lat) - (Math.PI / 2.0)) > 0.0000000000001)
                 {
                     double k1 = Math.Sin(Polar_Origin_Lat);
-                    double nenner = es * k1;
-                    double k5 = Math.Pow((1.0 - nenner) / (1.0 + nenner), es_OVER_2);
+                    double esin = es * k1;
+                    double k5 = Math.Pow((1.0 - esin) / (1.0 + esin), es_OVER_2);
                     double k0 = Math.Cos(Polar_Origin_Lat);
-                    mc = k0 / Math.Sqrt(1.0 - nenner * nenner);
+                    mc = k0 / Math.Sqrt(1.0 - esin * esin);
                     Polar_a_mc = Polar_a * mc;
                     tc = Math.Tan(Math.PI / 4.0 - Polar_Origin_Lat / 2.0) / k5;
                 }
